@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+//CheckoutPoint is a special ServicePoint
+
+public class CheckoutPoint : ServicePoint
+{
+
+}

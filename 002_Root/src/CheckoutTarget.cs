@@ -1,0 +1,8 @@
+using UnityEngine;
+
+//CheckoutTarget class is just an OrderTarget
+
+public class CheckoutTarget : OrderTarget
+{
+
+}

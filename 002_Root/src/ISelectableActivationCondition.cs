@@ -1,0 +1,7 @@
+/// <summary>
+/// A selectable is gated on this check being true.
+/// </summary>
+public interface ISelectableActivationCondition
+{
+	bool ConditionIsMet();
+}

@@ -1,0 +1,8 @@
+namespace Root
+{
+	public enum ScrollbarSkinType
+	{
+		none,
+		journal
+	}
+}

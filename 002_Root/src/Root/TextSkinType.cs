@@ -1,0 +1,57 @@
+namespace Root
+{
+	/// <summary>
+	/// The values follow declaration order from none at 0. Append new entries only.
+	/// </summary>
+	public enum TextSkinType
+	{
+		none,
+		popupContent,
+		popupHeader,
+		popupcontentHeader,
+		briefingStarScore,
+		summaryStarScore,
+		summaryScore,
+		flyingScoreLabel,
+		flyingBonusLabel,
+		mainWelcome,
+		objectiveProgress,
+		objectiveDescription,
+		newProfile,
+		messageContent,
+		settingsContent,
+		levelButtonText,
+		locationPopupLocationName,
+		hudLocationName,
+		hudScore,
+		levelButtonTextLocked,
+		levelButtonTextUnlocked,
+		levelButtonTextCurrent,
+		levelButtonTextSelected,
+		dayEnd,
+		newItem,
+		starScore,
+		clickToContinue,
+		creditsLine,
+		ConfirmationContent,
+		PaywallDescription1,
+		PaywallDescription2,
+		PaywallPriceTag,
+		EnviroWheelDayText,
+		ProfileName,
+		BriefingMlName,
+		BriefingTmName,
+		BriefingLvlNumber,
+		ScenePreviewNames,
+		ScenePreviewNumbers,
+		AchievementTitle,
+		AchievementDescription,
+		SystemMessageProfile,
+		LoadingScreenHint,
+		LoadingScreenHintHeader,
+		LoadingScreenHeader,
+		PurchaseContentDescription,
+		CollectibleSignPriceCanPurchase,
+		CollectibleSignPriceCannotPurchase
+	}
+}

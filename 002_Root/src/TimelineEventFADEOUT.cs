@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class TimelineEventFADEOUT : TimelineEvent
+{
+    private float _duration;
+
+    public void Init(float duration)
+    {
+        _duration = duration;
+    }
+
+    public override void Play()
+    {
+        base.Play();
+
+        // A negative duration falls back to half a second.
+        if (_duration < 0)
+        {
+            _duration = 0.5f;
+        }
+        M.UI.SheetFadeOut(_duration);
+        // Finishes by timer, not by a callback from the fade, so the timeline waits exactly
+        // _duration.
+        Invoke("Finish", _duration);
+    }
+
+    public override void Skip()
+    {
+        M.UI.SheetFadeOut(0);
+        base.Skip();
+    }
+}
