@@ -372,17 +372,17 @@ public class AudioManager : MonoBehaviour
 		
 		if(actorPrefabConfig != null)
 		{
-			clip = actorPrefabConfig.GetAudio(animationName,actor.name.GetActorPrefabName());
+			clip = actorPrefabConfig.GetAudio(animationName,C.GetActorPrefabName(actor.name));
 		}
 		if(clip == null && levelConfig != null)
 		{
-			clip = levelConfig.GetAudio(animationName,actor.name.GetActorPrefabName());
+			clip = levelConfig.GetAudio(animationName,C.GetActorPrefabName(actor.name));
 		}
 		// The global config is tried for this actor's prefab name first, then under an empty
 		// prefab name as a catch-all.
 		if(clip == null && globalConfig != null)
 		{
-			clip = globalConfig.GetAudio(animationName,actor.name.GetActorPrefabName());
+			clip = globalConfig.GetAudio(animationName,C.GetActorPrefabName(actor.name));
 			if(clip == null)
 			{
 				clip = globalConfig.GetAudio(animationName,"");

@@ -395,7 +395,7 @@ public class CameraManager : MonoBehaviour
         // orientation.
         if (_currentAspect <= CameraConfig.HudOrientationBorderAspect)
         {
-            M.UI.gamePlayMenu.ShowHudHorrizontalBottom();
+            M.UI.gamePlayMenu.ShowHudHorrizontalBottom(0);
         }
         else
         {

@@ -1,6 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Root;
+using Text = UnityEngine.UI.Text;
+using Image = UnityEngine.UI.Image;
+using Button = UnityEngine.UI.Button;
 
 /// <summary>
 /// Lists saved profiles in fixed slots and lets the player pick, add or delete one.

@@ -116,7 +116,7 @@ public class CheckoutRegister : OperativeTarget
 			animationQueue.Enqueue("idle");
 			animationQueue.Enqueue("sleep");
 			float duration;
-			_actorComponent.PlaySequence(animationQueue, out duration);
+			_actorComponent.PlaySequence(animationQueue, out duration, true);
 		}
 
 		onFinish();

@@ -110,7 +110,7 @@ public class ClickableActor : MonoBehaviour {
             for (int i = 0, c = _associatedActors.Count; i < c; i++) {
                 Actor aActor = _associatedActors[i];
                 if (aActor != null) {
-                    aActor.PlayAnimation(associatedActorsAnimationName);
+                    aActor.PlayAnimation(associatedActorsAnimationName, true);
                 }
             }
 

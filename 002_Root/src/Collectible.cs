@@ -338,12 +338,12 @@ public class Collectible : MonoBehaviour {
         if (priceLabel != null) {
             priceLabel.gameObject.SetActive(RequiredLevelComplete);
             priceLabel.text = Price.ToString();
-            priceLabel.skinType = IsAffordable ? Root.TextSkinType.CollectiblePrice : Root.TextSkinType.CollectiblePriceExpensive;
+            priceLabel.skinType = IsAffordable ? Root.TextSkinType.CollectibleSignPriceCanPurchase : Root.TextSkinType.CollectibleSignPriceCannotPurchase;
             priceLabel.UIGameSkin();
         }
 
         if (priceLabelBackground != null) {
-            priceLabelBackground.imageSkinType = CanBePurchased ? Root.ImageSkinType.CollectiblePriceCanBePurchased : Root.ImageSkinType.CollectiblePriceCannotBePurchased;
+            priceLabelBackground.imageSkinType = CanBePurchased ? Root.ImageSkinType.CollectiblesCostBackgroundCanPurchase : Root.ImageSkinType.CollectiblesCostBackgroundCannotPurchase;
             priceLabelBackground.UIGameSkin();
         }
 

@@ -169,7 +169,7 @@ public class Customer : PathWalker
 
 		currentTarget.Reserve(this);
 
-		this.WalkTo(currentTarget, () => currentTarget.Interact(this));
+		this.WalkTo(currentTarget, () => currentTarget.Interact(this, null));
 
 		if (withFollowers)
 		{
@@ -469,7 +469,7 @@ public class Customer : PathWalker
 
 		if (order != null && !order.Complete)
 		{
-			order.CompleteOrder();
+			order.CompleteOrder(false);
 		}
 
 		M.OM.customers.Remove(this);
@@ -584,7 +584,7 @@ public class Customer : PathWalker
 
 		if (order != null && !order.Complete)
 		{
-			order.CompleteOrder();
+			order.CompleteOrder(false);
 		}
 
 		M.OM.customers.Remove(this);

@@ -228,10 +228,10 @@ public class GroupLocationLevelMenu : MonoBehaviour
     {
         HideUninvolvedLocations(from, to);
 
-        if (to.type == LocationMarker.Type.levelLocation)
+        if (to.type == LocationMarker.Type.timeManagement)
             to.DisplayMLIcon(levelName);
 
-        if (from.type == LocationMarker.Type.levelLocation)
+        if (from.type == LocationMarker.Type.timeManagement)
             from.DisplayMLIcon(M.PP.GetPreviousLevel(levelName));
 
         string f = from.location.Split('_')[0];
@@ -366,7 +366,7 @@ public class GroupLocationLevelMenu : MonoBehaviour
         LocationMarker locationTo = GetLocationByLevel(levelName, 1);
 
         // Avoid overwriting ACTIVE state if player goes back to replay level
-        if (locationFrom != locationTo && locationTo.type == LocationMarker.Type.levelLocation)
+        if (locationFrom != locationTo && locationTo.type == LocationMarker.Type.timeManagement)
         {
             if (M.MM.LevelSheet.rows[M.PP.GetNextLevel(levelName)].type == "" || M.MM.LevelSheet.rows[M.PP.GetNextLevel(levelName)].type == "TM")
                 StartCoroutine(DiscoverLocation(locationTo, locationFrom));

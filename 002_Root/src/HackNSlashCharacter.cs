@@ -82,7 +82,7 @@ public class HackNSlashCharacter : MonoBehaviour
         // The walk animation plays at half the movement speed, e.g. speed 5 plays at 2.5.
         var animationSpeed = movementSpeed / 2f;
 
-        actor.PlayAnimation(skeletonType, walkAnimation, loop: true, flipX: flipX, speed: animationSpeed);
+        actor.PlayAnimation(skeletonType, walkAnimation, loop: true, flipSkeleton: flipX, timescale: animationSpeed);
 
         transform.Translate(velocity);
     }
@@ -111,7 +111,7 @@ public class HackNSlashCharacter : MonoBehaviour
         // The animation is scaled to fit takeDamageTime, e.g. a 1 second clip with 0.5 seconds of
         // time plays at twice its speed.
         var animationMultiplier = actor.GetAnimationDuration(takeDamageAnimation) / takeDamageTime;
-        actor.PlayAnimation(Actor.SkeletonType.Default, takeDamageAnimation, loop: false, flipX: false, speed: animationMultiplier, force: true);
+        actor.PlayAnimation(Actor.SkeletonType.Default, takeDamageAnimation, loop: false, flipSkeleton: false, timescale: animationMultiplier, forceAnimation: true);
         // Damage lands at once when the hit starts. Die can destroy the object before the wait
         // below finishes.
         health -= damage;
@@ -142,10 +142,10 @@ public class HackNSlashCharacter : MonoBehaviour
         isBusy = true;
         bool flipX;
         var skeletonType = actor.DirectionToSkeletonType(currentDirection, out flipX);
-        actor.SetSkeleton(skeletonType, flipX: flipX);
+        actor.SetSkeleton(skeletonType, flip: flipX);
         // The attack animation is stretched to attackTime in the same way as the hit animation.
         var animationMultiplier = actor.GetAnimationDuration(attackAnimation) / attackTime;
-        actor.PlayAnimation(skeletonType, attackAnimation, loop: false, flipX: flipX, speed: animationMultiplier, force: true);
+        actor.PlayAnimation(skeletonType, attackAnimation, loop: false, flipSkeleton: flipX, timescale: animationMultiplier, forceAnimation: true);
 
         // Damage is applied at the moment the attack starts, not when the attack animation ends.
         if (target != null)
@@ -253,6 +253,6 @@ public class HackNSlashCharacter : MonoBehaviour
 
     void Idle()
     {
-        actor.PlayAnimation(Actor.SkeletonType.Default, "ambient");
+        actor.PlayAnimation(Actor.SkeletonType.Default, "ambient", true);
     }
 }

@@ -63,15 +63,15 @@ public class HackNSlashOperative : HackNSlashCharacter
                 // retry
                 M.MM.ReplayContent();
             },
-            onDeny: () =>
+            onDecline: () =>
             {
                 // go back to map
                 M.MM.PlayContent(MainManager.ContentType.MapMenu, MainManager.ContentType.GamePlay, true);
             },
-            message: M.LANG["ui_level_failed"],
-            button1Text: M.LANG["ui_try_again"],
-            button2Text: M.LANG["ui_yes"],
-            button3Text: M.LANG["ui_no"]
+            title: M.LANG["ui_level_failed"],
+            message: M.LANG["ui_try_again"],
+            confirm: M.LANG["ui_yes"],
+            cancel: M.LANG["ui_no"]
             );
     }
 }

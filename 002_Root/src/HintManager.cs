@@ -283,11 +283,11 @@ public class HintManager : MonoBehaviour
                 if (customer.currentTarget == customer.orderTarget)
                 {
                     // Select from rest
-                    var newCustomer = GetLowestSatisfactionCustomer(_uncheckedCustomers);
-                    if (newCustomer == null)
+                    var nextCustomer = GetLowestSatisfactionCustomer(_uncheckedCustomers);
+                    if (nextCustomer == null)
                         return null;
-                    _uncheckedCustomers.Remove(newCustomer);
-                    return GetObjectToHint(newCustomer, out blockingCustomer);
+                    _uncheckedCustomers.Remove(nextCustomer);
+                    return GetObjectToHint(nextCustomer, out blockingCustomer);
                 }
                 
                 
@@ -699,7 +699,7 @@ public class HintManager : MonoBehaviour
             Item currentCookedItem = cooker.GetCookedItem();
             // A busy cooker, one neither idle nor done, cannot take a new step, so no hint is
             // given.
-            if (cooker.currentSate != ItemCooker.State.IDLE && cooker.currentSate != ItemCooker.State.Done)
+            if (cooker.currentSate != ItemCooker.State.Idle && cooker.currentSate != ItemCooker.State.Done)
             {
                 return null;
             }
@@ -841,7 +841,7 @@ public class HintManager : MonoBehaviour
 
                 // An idle cooker whose input is a virtual item is not hinted directly. The virtual
                 // assembly has to be completed elsewhere first.
-                if (itemMaker == cooker && cooker != null && cooker.currentSate == ItemCooker.State.IDLE && recipeItem.input != null && recipeItem.input.type == Item.Type.Virtual)
+                if (itemMaker == cooker && cooker != null && cooker.currentSate == ItemCooker.State.Idle && recipeItem.input != null && recipeItem.input.type == Item.Type.Virtual)
                 {
                     return null;
                 }
@@ -883,7 +883,7 @@ public class HintManager : MonoBehaviour
         {           
             ItemCooker cooker = firstStepItemMaker.GetComponent<ItemCooker>();
             if (cooker != null
-                && (cooker.currentSate != ItemCooker.State.IDLE
+                && (cooker.currentSate != ItemCooker.State.Idle
                     && cooker.currentSate != ItemCooker.State.Done))
             {                
                 return null;
@@ -1350,12 +1350,12 @@ public class HintManager : MonoBehaviour
         }
 
         //Skip the timelines in the gameplay if both the summary and the tutorial are not playing.
-        if (M.LM.currentTimelineType - 1 != LevelManager.TimelineType.Summary && M.LM.currentTimelineType != LevelManager.TimelineType.EnterGame)
+        if (M.LM.currentTimelineType - 1 != LevelManager.TimelineType.Summary && M.LM.currentTimelineType != LevelManager.TimelineType.None)
         {
             M.LM.SkipCurrentTimeline(true, true); //Always skip to complete and OutroTimeline
         }
 
-        if (M.LM.currentTimelineType == LevelManager.TimelineType.EnterGame && M.UI.summaryPopup.gameObject.activeSelf)
+        if (M.LM.currentTimelineType == LevelManager.TimelineType.None && M.UI.summaryPopup.gameObject.activeSelf)
         {
             M.MM.PlayCurrentLevel();
             return;

@@ -593,7 +593,7 @@ public class InputManager : MonoBehaviour {
 					// still working ignores the click.
 					if (itemCooker.currentSate == ItemCooker.State.Done) {
 						itemCooker.stopped = true;
-					} else if (itemCooker.currentSate != ItemCooker.State.Default) {
+					} else if (itemCooker.currentSate != ItemCooker.State.Idle) {
 						return;
 					}
 				}

@@ -2,6 +2,7 @@ using Root;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
 
 /// <summary>
 /// One level on the map: shows the level number and star, diamond and critter slots, and drives the

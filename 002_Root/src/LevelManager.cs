@@ -350,7 +350,7 @@ public class LevelManager : MonoBehaviour
     public void StartNextTimeline(bool afterSkip = false)
     {
         M.UI.bubbleCanvas.HideAllBubbles();
-        M.UI.clickToContinuePopup.Close(true, null);
+        M.UI.clickToContinuePopup.Close(true);
         M.UI.clickToContinueTutorialPopup.Close(true);
         M.OM.Init();
         M.HM.Clear();

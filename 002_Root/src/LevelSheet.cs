@@ -90,7 +90,7 @@ public class LevelSheet : SheetTarget
         // means nothing usable was read.
         if(rows.Count == 0)
         {
-            LogSheetError("Unable to read data from document");
+            LogSheetError("Unable to read data from document", name);
         }
     }
 

@@ -68,12 +68,12 @@ public class LocationPopup : Popup
     /// <summary>
     /// Previous page button
     /// </summary>
-    public SkinableButton previousPage;
+    public Root.SkinableButton previousPage;
 
     /// <summary>
     /// Next page button
     /// </summary>
-    public SkinableButton nextPage;
+    public Root.SkinableButton nextPage;
 
 #pragma warning restore 0649
 
@@ -139,7 +139,7 @@ public class LocationPopup : Popup
             {
                 ShowBriefingPopup(levelButton.levelName);
             }
-            levelButton.ChangeEnvironment(levelButton.levelData.enviroBefore);
+            levelButton.ChangeEnvironment(levelButton.levelData.enviroBefore, false);
         }
         else
         {
@@ -489,7 +489,7 @@ public class LocationPopup : Popup
         LevelButton levelButton = GetNextLevelButton(levelName);
         if (levelButton != null)
         {
-            if (levelButton.type == LevelButton.Type.regularLevel)
+            if (levelButton.type == LevelButton.Type.timeManagement)
             {
                 UnlockNextLevel(levelName);
             }

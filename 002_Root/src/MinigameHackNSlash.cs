@@ -132,7 +132,7 @@ public class MinigameHackNSlash : Minigame
 
     public void LockCamera()
     {
-        M.CM.MoveSceneCamera(currentRoom.transform.position, M.CM.SceneScale, 1f);
+        M.CM.MoveSceneCamera(currentRoom.transform.position, M.CM.SceneScale, 1f, null);
         cameraLocked = true;
     }
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using Root;
+using Slider = UnityEngine.UI.Slider;
 
 public class MinigameSTRUGGLE : Minigame
 {

@@ -505,7 +505,7 @@ public class Operative : PathWalker
 	}
 	public IEnumerator	NoCoroutine()
 	{
-		_actor.PlayAnimation(Actor.SkeletonType.Default, "no");
+		_actor.PlayAnimation(Actor.SkeletonType.Default, "no", false);
 		yield return new WaitForSeconds(M.BM.WorkTime);
 	}
 

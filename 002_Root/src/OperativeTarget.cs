@@ -96,7 +96,7 @@ public class OperativeTarget : PathTarget
         if(mechanics == null)
         {
             PlayInteractionAnimation(walker, interactionAnimation);
-            operative.SetVirtualItem();
+            operative.SetVirtualItem(null);
             onFinish.Invoke();
         }
         else

@@ -340,7 +340,7 @@ public class OrderTarget : QueueTarget
 		Actor component = walker.GetComponent<Actor>();
 		if (component != null)
 		{
-			component.PlayAnimation(Actor.SkeletonType.Default, "ambient");
+			component.PlayAnimation(Actor.SkeletonType.Default, "ambient", true);
 		}
 	}
 

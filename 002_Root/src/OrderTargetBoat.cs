@@ -103,7 +103,7 @@ public class OrderTargetBoat : OrderTargetOccupiable
 	public override void StandUp(PathWalker walker)
 	{
 		Actor component = walker.GetComponent<Actor>();
-		component.SetSkeleton(Actor.SkeletonType.Default);
+		component.SetSkeleton(Actor.SkeletonType.Default, false);
 		component.PlayAnimation("ambient", true);
 		base.StandUp(walker);
 	}

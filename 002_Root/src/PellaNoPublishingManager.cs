@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using AOT;
 using Unity;
 using UnityEngine;
-using C = Constants;
-using M = MainManager;
 
 /// <summary>
 /// Publishing layer that turns game events into AppsFlyer events and PellaNo promotions, and runs

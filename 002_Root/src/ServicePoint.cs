@@ -201,7 +201,7 @@ public class ServicePoint : OperativeTarget
 
         M.GM.CheckSeriesBonus(interactionType);
 
-        HandlePostInteractionTarget();
+        HandlePostInteractionTarget(interactionType);
 
         onFinish();
     }
@@ -285,7 +285,7 @@ public class ServicePoint : OperativeTarget
             _customer.GroupPlayAnimation(_orderTarget.orderAnimation, !_orderTarget.useCustomerMoodForAnimations);
         }
 
-    	HandlePostInteractionTarget();
+    	HandlePostInteractionTarget(InteractionType.Service);
 
         yield return null;
 

@@ -210,7 +210,7 @@ public class SettingsPopup : Popup
         // Reparented above the button blocker so its buttons stay clickable while the blocker
         // covers the rest of the UI.
         transform.SetParent(M.UI.buttonsAboveButtonBlockerParent.parent);
-        M.UI.buttonBlocker.Show(null);
+        M.UI.buttonBlocker.Show();
         M.UI.RegisterOpenPopup(this);
         // This pairing suggests PauseGame's flag is inverted relative to its name; Close passes
         // true. Kept as it stands.

@@ -115,7 +115,7 @@ public class SimpleServicePoint : ServicePoint
 		_working = false;
         GetComponent<OrderTargetSimple>().served = true;
 
-        HandlePostInteractionTarget();
+        HandlePostInteractionTarget(InteractionType.Service);
 
 		Stageable stageable = GetComponent<Stageable>();
 

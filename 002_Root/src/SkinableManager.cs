@@ -150,7 +150,7 @@ public class SkinableManager : MonoBehaviour {
 
 		// Location
 		if (locationSkin != null) {
-			imageSkin = locationSkin.GetImageSkin(type, throwErrors: false);
+			imageSkin = locationSkin.GetImageSkin(type, forceCreate: false);
 			if (imageSkin != null) {
 				if (imageSkin.changeSprite) {
 					sf = imageSkin.sprite;
@@ -161,7 +161,7 @@ public class SkinableManager : MonoBehaviour {
 
 		// Game (fallback)
 		if (!sfDefined && gameSkin != null) {
-			imageSkin = gameSkin.GetImageSkin(type, throwErrors: false);
+			imageSkin = gameSkin.GetImageSkin(type, forceCreate: false);
 			if (imageSkin != null) {
 				if (imageSkin.changeSprite) {
 					sf = imageSkin.sprite;
@@ -196,7 +196,7 @@ public class SkinableManager : MonoBehaviour {
 
 		// Location
 		if (locationSkin != null) {
-			imageSkin = locationSkin.GetImageSkin(type, throwErrors: false);
+			imageSkin = locationSkin.GetImageSkin(type, forceCreate: false);
 
 			if (imageSkin != null) {
 				if (imageSkin.changeSprite) {
@@ -208,7 +208,7 @@ public class SkinableManager : MonoBehaviour {
 
 		// Game (fallback)
 		if (!sfDefined && gameSkin != null) {
-			imageSkin = gameSkin.GetImageSkin(type, throwErrors: false);
+			imageSkin = gameSkin.GetImageSkin(type, forceCreate: false);
 
 			if (imageSkin != null) {
 				if (imageSkin.changeSprite) {
@@ -240,7 +240,7 @@ public class SkinableManager : MonoBehaviour {
 		Color color = Color.white;
 
 		if (locationSkin != null) {
-			imageSkin = locationSkin.GetImageSkin(type, throwErrors: false);
+			imageSkin = locationSkin.GetImageSkin(type, forceCreate: false);
 			if (imageSkin != null) {
 				if (imageSkin.changeColor) {
 					color = imageSkin.color;
@@ -250,7 +250,7 @@ public class SkinableManager : MonoBehaviour {
 		}
 
 		if (!colorDefined && gameSkin != null) {
-			imageSkin = gameSkin.GetImageSkin(type, throwErrors: false);
+			imageSkin = gameSkin.GetImageSkin(type, forceCreate: false);
 			if (imageSkin != null) {
 				if (imageSkin.changeColor) {
 					color = imageSkin.color;
@@ -278,7 +278,7 @@ public class SkinableManager : MonoBehaviour {
 		Color color = Color.white;
 
 		if (locationSkin != null) {
-			imageSkin = locationSkin.GetImageSkin(type, throwErrors: false);
+			imageSkin = locationSkin.GetImageSkin(type, forceCreate: false);
 			if (imageSkin != null) {
 				if (imageSkin.changeColor) {
 					color = imageSkin.color;
@@ -288,7 +288,7 @@ public class SkinableManager : MonoBehaviour {
 		}
 
 		if (!colorDefined && gameSkin != null) {
-			imageSkin = gameSkin.GetImageSkin(type, throwErrors: false);
+			imageSkin = gameSkin.GetImageSkin(type, forceCreate: false);
 			if (imageSkin != null) {
 				if (imageSkin.changeColor) {
 					color = imageSkin.color;
@@ -320,9 +320,9 @@ public class SkinableManager : MonoBehaviour {
 	public List<Sprite> GetAnimationFrames(AnimationSkinType type) {
 		List<Sprite> frames = null;
         if (locationSkin != null)
-            frames = locationSkin.GetAnimationSkin(type, throwErrors: false);
+            frames = locationSkin.GetAnimationSkin(type, forceCreate: false);
         if (frames == null && gameSkin != null) {
-			frames = gameSkin.GetAnimationSkin(type, throwErrors: false);
+			frames = gameSkin.GetAnimationSkin(type, forceCreate: false);
 		}
 		if (frames == null && _animations.ContainsKey(type)) {
 			frames = _animations[type];

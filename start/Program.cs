@@ -1,0 +1,209 @@
+// The start: does Unity's part of running the game and no more. It puts the first scene's
+// objects into the scene, runs frames until the first content has loaded, then takes typed
+// input lines, one after another (see README), and prints what the game reports.
+using System;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        FirstScene.Load();
+        Host.Attach();
+        Host.RunUntilContentLoaded();
+        string line;
+        while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            if (!Host.Execute(line))
+            {
+                break;
+            }
+        }
+        return 0;
+    }
+}
+
+/// <summary>
+/// Scene 0's objects, as the first scene holds them: the camera and the event system, the
+/// MainManager, each manager that M finds, and the configs that ConfigManager looks up (the
+/// publishing manager on the MainConfig object).
+/// </summary>
+public static class FirstScene
+{
+    private static readonly Type[] Managers =
+    {
+        typeof(MainManager), typeof(UIManager), typeof(LevelManager), typeof(OrderManager), typeof(DebugManager),
+        typeof(InputManager), typeof(LangManager), typeof(MinigameManager), typeof(BalanceManager), typeof(EventManager),
+        typeof(HintManager), typeof(CameraManager), typeof(AudioManager), typeof(GameplayManager), typeof(VFXManager),
+        typeof(ThemeManager), typeof(ConfigManager), typeof(DownloadManager), typeof(LanguageManager), typeof(MaterialManager)
+    };
+
+    private static readonly Type[] Configs =
+    {
+        typeof(LanguageConfig), typeof(AchievementsConfig), typeof(ClipSet), typeof(UIConfig), typeof(StoryAchievementsConfig),
+        typeof(CameraConfig), typeof(AnimatorConfig), typeof(ThemeConfig), typeof(UITutorialConfig), typeof(BalanceConfig)
+    };
+
+    public static void Load()
+    {
+        EngineLoop.LoadSceneObjects(() =>
+        {
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
+            foreach (Type manager in Managers)
+            {
+                new GameObject(manager.Name, manager);
+            }
+            new GameObject(typeof(MainConfig).Name, typeof(MainConfig), typeof(DefaultPublishingManager));
+            foreach (Type config in Configs)
+            {
+                new GameObject(config.Name, config);
+            }
+        });
+    }
+}
+
+/// <summary>
+/// Runs frames and takes the typed input: frames N, click PATH, send PATH METHOD [ARG],
+/// key KEYCODE, text PATH VALUE, quit. A PATH names objects from a root, "a/b/c".
+/// </summary>
+public static class Host
+{
+    private const int MaxStartFrames = 3000;
+
+    public static bool ContentLoaded { get; private set; }
+
+    /// <summary>
+    /// Prints what the game reports to its event hub: content loaded, timeline events, popups.
+    /// </summary>
+    public static void Attach()
+    {
+        M.EM.ContentLoaded += (type, source, levelID) =>
+        {
+            ContentLoaded = true;
+            Console.WriteLine("ContentLoaded " + type + (string.IsNullOrEmpty(levelID) ? "" : " " + levelID));
+        };
+        M.EM.TimelineEventStarted += timelineEvent => Console.WriteLine("TimelineEvent " + timelineEvent.GetType().Name);
+        M.EM.PopupShow += popup => Console.WriteLine("PopupShow " + popup.name);
+    }
+
+    public static void RunUntilContentLoaded()
+    {
+        for (int i = 0; i < MaxStartFrames && !ContentLoaded && !EngineLoop.QuitRequested; i++)
+        {
+            EngineLoop.Step();
+        }
+    }
+
+    public static void Frames(int count)
+    {
+        for (int i = 0; i < count && !EngineLoop.QuitRequested; i++)
+        {
+            EngineLoop.Step();
+        }
+    }
+
+    /// <summary>
+    /// The root object of that name, then its children by name; inactive ones too.
+    /// </summary>
+    public static GameObject Find(string path)
+    {
+        string[] names = path.Split(new[] { '/' }, 2);
+        foreach (Transform root in EngineLoop.Roots())
+        {
+            if (root.name == names[0])
+            {
+                Transform found = names.Length == 1 ? root : root.Find(names[1]);
+                if (found != null)
+                {
+                    return found.gameObject;
+                }
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Runs one input line; false when it asks to quit.
+    /// </summary>
+    public static bool Execute(string line)
+    {
+        line = line.Trim();
+        if (line.Length == 0 || line.StartsWith("#"))
+        {
+            return true;
+        }
+        Console.WriteLine("> " + line);
+        string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        string command = words[0];
+        if (command == "quit")
+        {
+            return false;
+        }
+        if (command == "frames" && words.Length > 1)
+        {
+            Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
+            return true;
+        }
+        if (command == "key" && words.Length > 1)
+        {
+            Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+            Frames(1);
+            return true;
+        }
+        GameObject target = words.Length > 1 ? Find(words[1]) : null;
+        if (target == null || !target.activeInHierarchy)
+        {
+            Console.WriteLine(target == null ? "No object at " + (words.Length > 1 ? words[1] : "") : words[1] + " is not active");
+            return true;
+        }
+        if (command == "click")
+        {
+            PointerInput.Click(target);
+        }
+        else if (command == "send" && words.Length > 2)
+        {
+            string[] call = words[2].Split(new[] { ' ' }, 2);
+            target.SendMessage(call[0], call.Length > 1 ? Argument(call[1]) : null);
+        }
+        else if (command == "text" && words.Length > 2 && target.GetComponent<InputField>() != null)
+        {
+            InputField field = target.GetComponent<InputField>();
+            field.text = words[2];
+            field.onEndEdit.Invoke(field.text);
+        }
+        else
+        {
+            Console.WriteLine("Unknown input: " + line);
+            return true;
+        }
+        Frames(1);
+        return true;
+    }
+
+    /// <summary>
+    /// A scene-wired call's argument: a whole number, a decimal, true/false or text.
+    /// </summary>
+    private static object Argument(string text)
+    {
+        int i;
+        float f;
+        bool b;
+        if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out i))
+        {
+            return i;
+        }
+        if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out f))
+        {
+            return f;
+        }
+        if (bool.TryParse(text, out b))
+        {
+            return b;
+        }
+        return text;
+    }
+}
