@@ -3,9 +3,11 @@
 // input lines, one after another (see README), and prints what the game reports.
 using System;
 using System.Globalization;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using UnityEngine.Video;
 
 public static class Program
 {
@@ -53,6 +55,14 @@ public static class FirstScene
         {
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
             new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
+            // The splash screen plays its videos through the VideoPlayer below it; MainManager
+            // shows it.
+            GameObject splash = new GameObject(typeof(SplashScreenMenu).Name, typeof(SplashScreenMenu));
+            new GameObject("VideoPlayer", typeof(VideoPlayer)).transform.SetParent(splash.transform, false);
+            splash.SetActive(false);
+            // Objects whose code finds a sibling component that no field names.
+            new GameObject("scenePreviewPopup", typeof(ScenePreviewPopup), typeof(ScenePreviewRectScroller));
+            Child(new GameObject("buttonBlocker", typeof(ButtonBlocker)), "button", typeof(Button));
             foreach (Type manager in Managers)
             {
                 new GameObject(manager.Name, manager);
@@ -62,7 +72,56 @@ public static class FirstScene
             {
                 new GameObject(config.Name, config);
             }
+        }, () =>
+        {
+            // What is only held at run time: the popup to reopen, the menu shown, the level's
+            // timeline, spawn, checkout and side objective.
+            Replace(M.UI, "preservedPopup", null);
+            Replace(M.UI, "currentMenu", null);
+            Replace(M.LM, "currentTimeline", null);
+            Replace(M.LM, "globalSpawn", null);
+            Replace(M.OM, "checkoutRegister", null);
+            Replace(M.GM, "currentSideObjective", null);
+            // Story texts show while the timeline goes on: their popup does not pause the game.
+            M.UI.storyTextPopup.pauseGame = false;
+            // The objectives panel animates through its own Animator.
+            M.UI.gamePlayMenu.objectives.gameObject.AddComponent<Animator>();
+            // The map bar is the map's location popup (LevelManager reads it as one).
+            Replace(M.UI, "mapBar", M.UI.mapMenu.locationPopup);
+            // Prefabs, kept under an inactive object as assets are kept out of the scene.
+            Transform prefabs = new GameObject("Prefabs").transform;
+            prefabs.gameObject.SetActive(false);
+            GameObject languageButton = Child(prefabs.gameObject, "languageButton", typeof(Root.Button));
+            Child(languageButton, "text", typeof(Root.Text));
+            Set(M.UI.languagePopup, "languageButtonPrefab", languageButton);
+            // The language buttons are made while the popup is hidden, in a parent that is shown.
+            Set(M.UI.languagePopup, "_languageButtonsParent", Child(M.UI.gameObject, "languageButtons").transform);
         });
+    }
+
+    /// <summary>
+    /// A reference as the scene holds it, in place of the blank object that the fill made.
+    /// </summary>
+    private static void Replace(Component owner, string field, Component value)
+    {
+        FieldInfo info = owner.GetType().GetField(field);
+        UnityEngine.Object.DestroyImmediate(((Component)info.GetValue(owner)).gameObject);
+        info.SetValue(owner, value);
+    }
+
+    /// <summary>
+    /// A serialized field as the scene sets it.
+    /// </summary>
+    private static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    private static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        GameObject child = new GameObject(name, components);
+        child.transform.SetParent(parent.transform, false);
+        return child;
     }
 }
 
@@ -74,6 +133,9 @@ public static class Host
 {
     private const int MaxStartFrames = 3000;
 
+    /// <summary>
+    /// Set when a content after the splash screen has loaded.
+    /// </summary>
     public static bool ContentLoaded { get; private set; }
 
     /// <summary>
@@ -83,7 +145,7 @@ public static class Host
     {
         M.EM.ContentLoaded += (type, source, levelID) =>
         {
-            ContentLoaded = true;
+            ContentLoaded = type != MainManager.ContentType.SplashScreen;
             Console.WriteLine("ContentLoaded " + type + (string.IsNullOrEmpty(levelID) ? "" : " " + levelID));
         };
         M.EM.TimelineEventStarted += timelineEvent => Console.WriteLine("TimelineEvent " + timelineEvent.GetType().Name);
@@ -155,9 +217,16 @@ public static class Host
             return true;
         }
         GameObject target = words.Length > 1 ? Find(words[1]) : null;
-        if (target == null || !target.activeInHierarchy)
+        if (target == null)
         {
-            Console.WriteLine(target == null ? "No object at " + (words.Length > 1 ? words[1] : "") : words[1] + " is not active");
+            Console.WriteLine("No object at " + (words.Length > 1 ? words[1] : ""));
+            return true;
+        }
+        // A scene-wired call reaches its target whether it is shown or not; a click or typing
+        // needs the object shown.
+        if (command != "send" && !target.activeInHierarchy)
+        {
+            Console.WriteLine(words[1] + " is not active");
             return true;
         }
         if (command == "click")

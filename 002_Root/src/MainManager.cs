@@ -163,7 +163,7 @@ public class MainManager : MonoBehaviour
         M.CFG.Init();
 
         LoadMainSheets();
-        M.DM.Log("MainManager: main sheets read, " + LevelSheet.rows.Count + " levels");
+        Debug.Log("MainManager: main sheets read, " + LevelSheet.rows.Count + " levels");
 
         // LanguageManager.Init sets C.LANGUAGE to the installed language, which also overwrites
         // the saved choice, so the choice is read before and applied after it.
@@ -174,7 +174,7 @@ public class MainManager : MonoBehaviour
             C.LANGUAGE = C.GetLanguageByName(savedLanguage);
         }
         yield return LoadLangSheets();
-        M.DM.Log("MainManager: language " + C.LANGUAGE);
+        Debug.Log("MainManager: language " + C.LANGUAGE);
 
         M.AM.Init();
         M.UI.Init();
@@ -183,7 +183,7 @@ public class MainManager : MonoBehaviour
         M.VFX.Init();
         M.BM.Init();
         yield return M.DWM.Init();
-        M.DM.Log("MainManager: managers initialised");
+        Debug.Log("MainManager: managers initialised");
 
         if (C.PRIVACY_POLICY_ACCEPTED || !M.CFG.publishingManager.IfRequirePrivacyPolicy)
         {
@@ -193,7 +193,7 @@ public class MainManager : MonoBehaviour
 
         if (C.IF_SHOW_SPLASHSCREEN)
         {
-            M.DM.Log("MainManager: splash screen");
+            Debug.Log("MainManager: splash screen");
             PlayContent(ContentType.SplashScreen);
             splashScreenMenu.gameObject.SetActive(true);
             while (!splashScreensDone)
@@ -293,7 +293,6 @@ public class MainManager : MonoBehaviour
             M.UI.FadeIn();
         }
 
-        M.DM.Log("ContentLoaded " + content);
         M.EM.OnContentLoaded(content, source, LevelID);
     }
 
@@ -396,7 +395,7 @@ public class MainManager : MonoBehaviour
     private IEnumerator PlayLevelCoroutine(string levelId, LevelManager.TimelineType finishAfter)
     {
         IsLoadingScene = true;
-        M.DM.Log("PlayLevel " + levelId);
+        Debug.Log("PlayLevel " + levelId);
         M.UI.CloseOpenPopups();
 
         LevelSheet.LevelSheetData levelData = LevelSheet.rows[levelId];

@@ -49,9 +49,19 @@ namespace UnityEngine
             Console.WriteLine("Error: " + message);
         }
 
+        private static readonly HashSet<string> _exceptionsLogged = new HashSet<string>();
+
+        /// <summary>
+        /// An exception thrown again at the same place is logged once, as a collapsed console
+        /// shows it.
+        /// </summary>
         public static void LogException(Exception exception)
         {
-            Console.WriteLine("Exception: " + exception);
+            string stack = exception.StackTrace ?? "";
+            if (_exceptionsLogged.Add(exception.GetType() + exception.Message + stack.Split('\n')[0]))
+            {
+                Console.WriteLine("Exception: " + exception);
+            }
         }
     }
 

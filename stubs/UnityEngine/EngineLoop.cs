@@ -47,15 +47,17 @@ namespace UnityEngine
 
         /// <summary>
         /// Puts a scene's objects in: what build creates gets its serialized references filled as
-        /// a blank scene holds them, then Awake and OnEnable run, in the order of creation.
+        /// a blank scene holds them, then setValues sets what the scene holds otherwise, then
+        /// Awake and OnEnable run, in the order of creation.
         /// </summary>
-        public static void LoadSceneObjects(Action build)
+        public static void LoadSceneObjects(Action build, Action setValues)
         {
             List<Component> created = Defer(build);
             for (int i = 0; i < created.Count; i++)
             {
                 FillReferences(created[i], created);
             }
+            setValues();
             Activate(created);
         }
 
@@ -679,6 +681,19 @@ namespace UnityEngine
             return type.Assembly != typeof(Object).Assembly;
         }
 
+        /// <summary>
+        /// An own script, not an own kind of engine widget (a Root.Button is a Button).
+        /// </summary>
+        private static bool IsOwnScript(Type type)
+        {
+            Type engineBase = type;
+            while (IsOwn(engineBase))
+            {
+                engineBase = engineBase.BaseType;
+            }
+            return IsOwn(type) && engineBase == typeof(MonoBehaviour);
+        }
+
         private static bool IsSerialized(FieldInfo field)
         {
             if (field.IsStatic || field.IsInitOnly || field.IsLiteral || field.IsDefined(typeof(NonSerializedAttribute), false))
@@ -750,8 +765,8 @@ namespace UnityEngine
         /// <summary>
         /// Fills a scene script's null references as a blank scene holds them: an own-class
         /// component by the scene's object of that type, else a new blank child named after the
-        /// field holding one; an engine component or GameObject by a new blank child; art by a
-        /// blank placeholder.
+        /// field holding one; an engine component (an own widget too) or GameObject by a new blank
+        /// child; art by a blank placeholder.
         /// </summary>
         private static void FillReferences(Component component, List<Component> scene)
         {
@@ -762,7 +777,8 @@ namespace UnityEngine
             foreach (FieldInfo field in SerializedFields(component.GetType()))
             {
                 Type type = field.FieldType;
-                if (!typeof(Object).IsAssignableFrom(type) || !ReferenceEquals(field.GetValue(component), null))
+                // A field hidden from the inspector cannot be set in a scene.
+                if (!typeof(Object).IsAssignableFrom(type) || !ReferenceEquals(field.GetValue(component), null) || field.IsDefined(typeof(HideInInspector), false))
                 {
                     continue;
                 }
@@ -777,7 +793,8 @@ namespace UnityEngine
                 }
                 else if (typeof(Component).IsAssignableFrom(type))
                 {
-                    value = IsOwn(type) ? FindInScene(type, scene) : null;
+                    type = NamedSubclass(type, field.Name);
+                    value = IsOwnScript(type) ? FindInScene(type, scene) : null;
                     if (value == null && !type.IsAbstract)
                     {
                         List<Component> added = Defer(() => value = NewChild(component, field.Name).AddComponent(type));
@@ -796,6 +813,22 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// A field of a base script type whose name is a subclass's (a Popup named
+        /// changeProfilePopup) holds that subclass.
+        /// </summary>
+        private static Type NamedSubclass(Type type, string fieldName)
+        {
+            foreach (Type t in type.Assembly.GetTypes())
+            {
+                if (t.IsSubclassOf(type) && !t.IsAbstract && string.Equals(t.Name, fieldName, StringComparison.OrdinalIgnoreCase))
+                {
+                    return t;
+                }
+            }
+            return type;
+        }
+
         private static GameObject NewChild(Component parent, string name)
         {
             GameObject child = new GameObject(name);
@@ -805,23 +838,14 @@ namespace UnityEngine
 
         private static Component FindInScene(Type type, List<Component> scene)
         {
-            Component assignable = null;
             foreach (Component c in scene)
             {
-                if (c.destroyed)
-                {
-                    continue;
-                }
-                if (c.GetType() == type)
+                if (!c.destroyed && c.GetType() == type)
                 {
                     return c;
                 }
-                if (assignable == null && type.IsInstanceOfType(c))
-                {
-                    assignable = c;
-                }
             }
-            return assignable;
+            return null;
         }
 
         #endregion
