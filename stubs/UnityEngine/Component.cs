@@ -43,11 +43,6 @@ namespace UnityEngine
             return _gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return _gameObject.GetComponents<T>();
@@ -71,11 +66,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return _gameObject.GetComponentInParent<T>();
-        }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            _gameObject.SendMessage(methodName, value, options);
         }
     }
 
@@ -121,11 +111,6 @@ namespace UnityEngine
             return EngineLoop.StartCoroutine(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine((IEnumerator)EngineLoop.CallMethod(this, methodName, null));
-        }
-
         public void StopCoroutine(IEnumerator routine)
         {
             EngineLoop.StopCoroutines(this, routine, null);
@@ -144,11 +129,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time)
         {
             EngineLoop.Invoke(this, methodName, time);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            EngineLoop.CancelInvoke(this, methodName);
         }
     }
 }

@@ -67,7 +67,6 @@ namespace UnityEngine
 
     public enum RenderMode
     {
-        ScreenSpaceOverlay = 0,
         ScreenSpaceCamera = 1,
         WorldSpace = 2
     }
@@ -224,9 +223,6 @@ namespace UnityEngine
 
     public enum AnimatorControllerParameterType
     {
-        Float = 1,
-        Int = 3,
-        Bool = 4,
         Trigger = 9
     }
 
@@ -456,40 +452,28 @@ namespace UnityEngine
 
     public enum FontStyle
     {
-        Normal = 0,
-        Bold = 1,
-        Italic = 2,
-        BoldAndItalic = 3
+        Normal = 0
     }
 
     public enum TextAnchor
     {
-        UpperLeft = 0,
         UpperCenter = 1,
         MiddleCenter = 4
     }
 
     /// <summary>
-    /// Copy puts the selected text on the stand-in's own clipboard.
+    /// There is no clipboard: Copy copies nothing.
     /// </summary>
     public class TextEditor
     {
-        internal static string clipboard = "";
-        private bool _selected;
-
         public string text { get; set; } = "";
 
         public void SelectAll()
         {
-            _selected = true;
         }
 
         public void Copy()
         {
-            if (_selected)
-            {
-                clipboard = text;
-            }
         }
     }
 

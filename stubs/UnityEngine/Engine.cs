@@ -296,7 +296,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Return = 13,
         Escape = 27,
         BackQuote = 96,
@@ -318,16 +317,12 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The input state that the host (the start) feeds: a key pressed is down for one frame;
-    /// mouse buttons and axes hold what was last set.
+    /// The input state that the host (the start) feeds: a key pressed is down for one frame. No
+    /// mouse button is pressed and every axis is at rest.
     /// </summary>
     public static class Input
     {
         private static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
-        private static readonly bool[] _mouse = new bool[3];
-        private static readonly bool[] _mouseDown = new bool[3];
-        private static readonly bool[] _mouseUp = new bool[3];
-        private static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; set; }
 
@@ -339,20 +334,6 @@ namespace UnityEngine
         public static void PressKey(KeyCode key)
         {
             _keysDown.Add(key);
-        }
-
-        public static void SetMouseButton(int button, bool down)
-        {
-            if (_mouse[button] != down)
-            {
-                _mouse[button] = down;
-                (down ? _mouseDown : _mouseUp)[button] = true;
-            }
-        }
-
-        public static void SetAxis(string axisName, float value)
-        {
-            _axes[axisName] = value;
         }
 
         public static bool GetKeyDown(KeyCode key)
@@ -375,30 +356,27 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button)
         {
-            return _mouse[button];
+            return false;
         }
 
         public static bool GetMouseButtonDown(int button)
         {
-            return _mouseDown[button];
+            return false;
         }
 
         public static bool GetMouseButtonUp(int button)
         {
-            return _mouseUp[button];
+            return false;
         }
 
         public static float GetAxis(string axisName)
         {
-            float value;
-            return _axes.TryGetValue(axisName, out value) ? value : 0f;
+            return 0f;
         }
 
         internal static void EndFrame()
         {
             _keysDown.Clear();
-            Array.Clear(_mouseDown, 0, 3);
-            Array.Clear(_mouseUp, 0, 3);
         }
     }
 
@@ -598,24 +576,16 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
     {
-        public readonly float min;
-        public readonly float max;
-
         public RangeAttribute(float min, float max)
         {
-            this.min = min;
-            this.max = max;
         }
     }
 
@@ -634,19 +604,13 @@ namespace UnityEngine
 namespace UnityEngine.SceneManagement
 {
     /// <summary>
-    /// Scenes are not written: loading one, at the next frame, unloads what is not kept over
-    /// scene loads.
+    /// Scenes are not written: loading one, at the next frame, unloads every object.
     /// </summary>
     public static class SceneManager
     {
         public static void LoadScene(int sceneBuildIndex)
         {
             EngineLoop.RequestScene(sceneBuildIndex);
-        }
-
-        public static void LoadScene(string sceneName)
-        {
-            EngineLoop.RequestScene(0);
         }
     }
 }

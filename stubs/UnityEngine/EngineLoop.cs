@@ -518,11 +518,6 @@ namespace UnityEngine
             _invocations.Add(new Invocation { target = target, method = method, time = Time.time + delay });
         }
 
-        internal static void CancelInvoke(MonoBehaviour target, string method)
-        {
-            _invocations.RemoveAll(i => i.target == target && i.method == method);
-        }
-
         private static void RunInvocations()
         {
             foreach (Invocation invocation in _invocations.ToArray())
@@ -852,7 +847,7 @@ namespace UnityEngine
 
         #region Instantiate
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original, Transform parent)
         {
             if (original == null)
             {
@@ -886,12 +881,7 @@ namespace UnityEngine
                 }
                 if (parent != null)
                 {
-                    clone.transform.SetParent(parent, worldPositionStays);
-                }
-                if (position.HasValue)
-                {
-                    clone.transform.position = position.Value;
-                    clone.transform.rotation = rotation.Value;
+                    clone.transform.SetParent(parent, false);
                 }
             });
             Activate(created);
@@ -1013,14 +1003,14 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Scenes are not written: loading one unloads what is not kept over scene loads.
+        /// Scenes are not written: loading one unloads every object.
         /// </summary>
         private static void UnloadScene()
         {
             _pendingScene = -1;
             foreach (GameObject go in _gameObjects.ToArray())
             {
-                if (!go.destroyed && go.transform.parent == null && !go.dontDestroyOnLoad)
+                if (!go.destroyed && go.transform.parent == null)
                 {
                     DestroyNow(go);
                 }

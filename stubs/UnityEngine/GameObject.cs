@@ -14,7 +14,6 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool dontDestroyOnLoad;
         private bool _activeSelf = true;
         private readonly Transform _transform;
 

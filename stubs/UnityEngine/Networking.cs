@@ -42,7 +42,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class UnityWebRequest
@@ -53,11 +52,6 @@ namespace UnityEngine.Networking
         public UnityWebRequest(string url)
         {
             _url = url;
-        }
-
-        public string url
-        {
-            get { return _url; }
         }
 
         public DownloadHandler downloadHandler { get; set; }
@@ -104,7 +98,7 @@ namespace UnityEngine.Networking
                     }
                 }
             }
-            return new UnityWebRequestAsyncOperation { webRequest = this };
+            return new UnityWebRequestAsyncOperation();
         }
 
         private static string LocalPath(string url)

@@ -4,7 +4,6 @@ namespace UnityEngine.Video
 {
     public enum VideoSource
     {
-        VideoClip = 0,
         Url = 1
     }
 

@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine.EventSystems.EventSystem: the selected UI object, and each frame the
-// Process of the first active input module on its object. Nothing is drawn, so no raycaster
-// finds anything under a screen point.
+// Stand-in for UnityEngine.EventSystems.EventSystem: the selected UI object.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -66,30 +64,6 @@ namespace UnityEngine.EventSystems
         public void SetSelectedGameObject(GameObject selected)
         {
             SetSelectedGameObject(selected, new BaseEventData(this));
-        }
-
-        /// <summary>
-        /// No raycaster is in the stand-in, so nothing is found.
-        /// </summary>
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-        {
-            raycastResults.Clear();
-        }
-
-        protected virtual void Update()
-        {
-            if (current != this)
-            {
-                return;
-            }
-            foreach (BaseInputModule module in GetComponents<BaseInputModule>())
-            {
-                if (module.isActiveAndEnabled)
-                {
-                    module.Process();
-                    return;
-                }
-            }
         }
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine.EventSystems
         private static readonly EventFunction<IPointerClickHandler> s_PointerClickHandler = (handler, data) => handler.OnPointerClick(ValidateEventData<PointerEventData>(data));
         private static readonly EventFunction<ISelectHandler> s_SelectHandler = (handler, data) => handler.OnSelect(data);
         private static readonly EventFunction<IDeselectHandler> s_DeselectHandler = (handler, data) => handler.OnDeselect(data);
-        private static readonly EventFunction<ICancelHandler> s_CancelHandler = (handler, data) => handler.OnCancel(data);
 
         public static EventFunction<IPointerEnterHandler> pointerEnterHandler
         {
@@ -51,11 +50,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IDeselectHandler> deselectHandler
         {
             get { return s_DeselectHandler; }
-        }
-
-        public static EventFunction<ICancelHandler> cancelHandler
-        {
-            get { return s_CancelHandler; }
         }
 
         public static T ValidateEventData<T>(BaseEventData data) where T : class

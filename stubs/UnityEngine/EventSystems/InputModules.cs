@@ -1,45 +1,9 @@
-// Stand-in for UnityEngine.EventSystems' input modules: BaseInputModule, PointerInputModule and
-// StandaloneInputModule. The event system calls Process of the first active module on its object
-// each frame.
-using System.Collections.Generic;
-
+// Stand-in for UnityEngine.EventSystems' input modules: BaseInputModule and
+// StandaloneInputModule. They process no input: PointerInput.Click moves the pointer.
 namespace UnityEngine.EventSystems
 {
     public abstract class BaseInputModule : UIBehaviour
     {
-        protected List<RaycastResult> m_RaycastResultCache = new List<RaycastResult>();
-
-        /// <summary>
-        /// The event system on the module's object, else the current one.
-        /// </summary>
-        protected EventSystem eventSystem
-        {
-            get
-            {
-                EventSystem own = GetComponent<EventSystem>();
-                return own != null ? own : EventSystem.current;
-            }
-        }
-
-        public abstract void Process();
-
-        protected static RaycastResult FindFirstRaycast(List<RaycastResult> candidates)
-        {
-            foreach (RaycastResult candidate in candidates)
-            {
-                if (candidate.gameObject != null)
-                {
-                    return candidate;
-                }
-            }
-            return new RaycastResult();
-        }
-
-        protected void HandlePointerExitAndEnter(PointerEventData currentPointerData, GameObject newEnterTarget)
-        {
-            ExitAndEnter(currentPointerData, newEnterTarget);
-        }
-
         private static GameObject FindCommonRoot(GameObject g1, GameObject g2)
         {
             if (g1 == null || g2 == null)
@@ -104,35 +68,11 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public abstract class PointerInputModule : BaseInputModule
-    {
-        public const int kMouseLeftId = -1;
-
-        protected Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
-
-        /// <summary>
-        /// The pointer's event data, made when asked to create it; true when it was made now.
-        /// </summary>
-        protected bool GetPointerData(int id, out PointerEventData data, bool create)
-        {
-            if (!m_PointerData.TryGetValue(id, out data) && create)
-            {
-                data = new PointerEventData(eventSystem) { pointerId = id };
-                m_PointerData.Add(id, data);
-                return true;
-            }
-            return false;
-        }
-    }
-
     /// <summary>
     /// The mouse module. No raycaster is in the stand-in, so the mouse is over nothing: clicks on
     /// UI come through PointerInput.Click.
     /// </summary>
-    public class StandaloneInputModule : PointerInputModule
+    public class StandaloneInputModule : BaseInputModule
     {
-        public override void Process()
-        {
-        }
     }
 }

@@ -19,15 +19,9 @@ namespace UnityEngine.EventSystems
             }
             EventSystem eventSystem = EventSystem.current;
             PointerEventData data = new PointerEventData(eventSystem);
-            data.pointerId = PointerInputModule.kMouseLeftId;
             data.button = PointerEventData.InputButton.Left;
-            data.position = Input.mousePosition;
-            data.pointerCurrentRaycast = new RaycastResult { gameObject = target };
             BaseInputModule.ExitAndEnter(data, target);
 
-            data.eligibleForClick = true;
-            data.pressPosition = data.position;
-            data.pointerPressRaycast = data.pointerCurrentRaycast;
             GameObject selectHandler = ExecuteEvents.GetEventHandler<ISelectHandler>(target);
             if (eventSystem != null && selectHandler != eventSystem.currentSelectedGameObject)
             {
@@ -38,21 +32,14 @@ namespace UnityEngine.EventSystems
             {
                 pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
             }
-            data.pointerPress = pressed;
-            data.rawPointerPress = target;
-            data.clickCount = 1;
-            data.clickTime = Time.realtimeSinceStartup;
 
-            ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
             bool clicked = false;
             GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
-            if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)
+            if (pressed != null && pressed == clickHandler)
             {
-                clicked = ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+                clicked = ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
             }
-            data.eligibleForClick = false;
-            data.pointerPress = null;
-            data.rawPointerPress = null;
 
             BaseInputModule.ExitAndEnter(data, null);
             return clicked;

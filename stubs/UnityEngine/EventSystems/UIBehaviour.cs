@@ -4,14 +4,6 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
-        protected UIBehaviour()
-        {
-        }
-
-        protected virtual void Awake()
-        {
-        }
-
         protected virtual void OnEnable()
         {
         }

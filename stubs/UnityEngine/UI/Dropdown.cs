@@ -1,8 +1,7 @@
 // Stand-in for UnityEngine.UI.Dropdown: it holds its options and the chosen index (kept within
-// the options); a change raises onValueChanged. No list is shown.
+// the options). No list is shown.
 using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
@@ -23,15 +22,9 @@ namespace UnityEngine.UI
             public string text { get; set; }
         }
 
-        [Serializable]
-        public class DropdownEvent : UnityEvent<int>
-        {
-        }
-
         private int m_Value;
 
         public List<OptionData> options { get; set; } = new List<OptionData>();
-        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 
         public int value
         {
@@ -43,7 +36,6 @@ namespace UnityEngine.UI
                     return;
                 }
                 m_Value = Mathf.Clamp(value, 0, options.Count - 1);
-                onValueChanged.Invoke(m_Value);
             }
         }
     }

@@ -111,8 +111,6 @@ namespace UnityEngine.UI
         {
         }
 
-        public abstract void CalculateLayoutInputVertical();
-
         public abstract void SetLayoutHorizontal();
 
         public abstract void SetLayoutVertical();
@@ -255,10 +253,6 @@ namespace UnityEngine.UI
             get { return PreferredAlongAxis(1, false); }
         }
 
-        public override void CalculateLayoutInputVertical()
-        {
-        }
-
         public override void SetLayoutHorizontal()
         {
             SetChildrenAlongAxis(0, false);
@@ -282,10 +276,6 @@ namespace UnityEngine.UI
             get { return PreferredAlongAxis(1, true); }
         }
 
-        public override void CalculateLayoutInputVertical()
-        {
-        }
-
         public override void SetLayoutHorizontal()
         {
             SetChildrenAlongAxis(0, true);
@@ -304,7 +294,6 @@ namespace UnityEngine.UI
     {
         public enum FitMode
         {
-            Unconstrained = 0,
             PreferredSize = 2
         }
 
