@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xunit;
 
 public class SheetTests
@@ -24,5 +25,32 @@ public class SheetTests
         Assert.Equal("100", level.star[0, 0]);
         Assert.Equal("450", level.star[2, 1]);
         Assert.Equal("600", level.star[2, 2]);
+    }
+
+    [Fact]
+    public void SheetMapsIdsToValuesLaterRowsWinAndShortRowsGetNoValue()
+    {
+        Sheet sheet = new Sheet(@"{""values"":[[""#id"",""#value""],[""a"",""first""],[""a"",""second""],[""b""]]}", "en");
+
+        Assert.Equal(new Dictionary<string, string> { { "a", "second" }, { "b", "" } }, sheet.rows);
+    }
+
+    [Fact]
+    public void ChanceSheetGroupsTheLevelsObjectsAndMarksUnusedAndNewOnes()
+    {
+        string json = @"{""values"":[
+            [""#object"",""#arg"",""#name"",""#1_1""],
+            [""Tea"","""",""Tea"",""2*drinks""],
+            [""Cake"","""",""Cake"",""""],
+            [""Pie"","""","""",""50%sweets""]
+        ]}";
+
+        ChanceSheet sheet = new ChanceSheet(json, "1_1", "Orders");
+
+        Assert.Equal("Tea", sheet.GetRandom("drinks"));
+        Assert.Equal("Pie", sheet.GetRandom("sweets"));
+        Assert.Equal("Coffee", sheet.GetRandom("Coffee"));
+        Assert.Equal(new[] { "Cake" }, sheet.Disabled);
+        Assert.Equal(new[] { "Pie" }, sheet.NewItems);
     }
 }

@@ -42,12 +42,11 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            Object otherObject = other as Object;
-            if (otherObject == null && other != null)
+            if (other != null && !(other is Object))
             {
                 return false;
             }
-            return this == otherObject;
+            return this == (Object)other;
         }
 
         public override int GetHashCode()
