@@ -77,9 +77,6 @@ public class AchievementTests
             BootedGame.SetField(stage, "goal", goal);
             return stage;
         });
-        // It runs a frame before it may go: the engine stand-in hangs on a component destroyed
-        // before its first frame (reported).
-        Host.Execute("frames 1");
         return achievement;
     }
 

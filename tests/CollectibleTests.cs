@@ -25,8 +25,6 @@ public class CollectibleTests
         BootedGame.SetField(collectible, "_requiredLevel", requiredLevel);
         root.AddComponent<CollectibleRoot>();
         root.SetActive(true);
-        // A frame before anything may be hidden or destroyed (see AchievementTests.Add).
-        Host.Execute("frames 1");
         try
         {
             // What the input manager does when the collectible is clicked.
