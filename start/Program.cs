@@ -82,6 +82,8 @@ public static class FirstScene
             Replace(M.LM, "globalSpawn", null);
             Replace(M.OM, "checkoutRegister", null);
             Replace(M.GM, "currentSideObjective", null);
+            // UIManager's UI lies under a Canvas.
+            M.UI.gameObject.AddComponent<Canvas>();
             // Story texts show while the timeline goes on: their popup does not pause the game.
             M.UI.storyTextPopup.pauseGame = false;
             // The objectives panel animates through its own Animator.
