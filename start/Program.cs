@@ -49,8 +49,15 @@ public static class FirstScene
         typeof(CameraConfig), typeof(AnimatorConfig), typeof(ThemeConfig), typeof(UITutorialConfig), typeof(BalanceConfig)
     };
 
+    // As many profile slots as profiles can be (PlayerProfile's maxSlots), one toggle a difficulty.
+    private const int ProfileSlots = 4;
+    private const int Difficulties = 3;
+
     public static void Load()
     {
+        Transform[] profileSlots = new Transform[ProfileSlots];
+        Toggle[] difficultyToggles = new Toggle[Difficulties];
+        CutsceneBackground creditsBackground = null;
         EngineLoop.LoadSceneObjects(() =>
         {
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
@@ -67,6 +74,24 @@ public static class FirstScene
             {
                 new GameObject(manager.Name, manager);
             }
+            // The profile popup's slots (a button with the profile's name, a checkmark) and the
+            // settings popup's difficulty toggles.
+            GameObject ui = GameObject.Find(typeof(UIManager).Name);
+            GameObject changeProfilePopup = Child(ui, "changeProfilePopup", typeof(ChangeProfilePopup));
+            for (int i = 0; i < profileSlots.Length; i++)
+            {
+                GameObject slot = Child(changeProfilePopup, "profile" + i);
+                Child(Child(slot, "button", typeof(Root.SkinableButton)), "name", typeof(Text));
+                Child(slot, "Checkmark", typeof(Image));
+                profileSlots[i] = slot.transform;
+            }
+            GameObject settingsPopup = Child(ui, "settingsPopup", typeof(SettingsPopup));
+            for (int i = 0; i < difficultyToggles.Length; i++)
+            {
+                difficultyToggles[i] = Child(settingsPopup, "difficulty" + i, typeof(Toggle)).GetComponent<Toggle>();
+            }
+            // The credits' background: its cutscenes are art, which is not here.
+            creditsBackground = new GameObject("creditsBackground", typeof(CutsceneBackground)).GetComponent<CutsceneBackground>();
             new GameObject(typeof(MainConfig).Name, typeof(MainConfig), typeof(DefaultPublishingManager));
             foreach (Type config in Configs)
             {
@@ -84,6 +109,11 @@ public static class FirstScene
             Replace(M.GM, "currentSideObjective", null);
             // UIManager's UI lies under a Canvas.
             M.UI.gameObject.AddComponent<Canvas>();
+            ((ChangeProfilePopup)M.UI.changeProfilePopup).profilesLayout = profileSlots;
+            M.UI.settingsPopup.difficultyToggles = difficultyToggles;
+            creditsBackground.contentType = MainManager.ContentType.CutsceneCredits;
+            // Debug mode is a switch of the scene's MainConfig; the start reads it from a setting.
+            UnityEngine.Object.FindObjectOfType<MainConfig>().debugMode = Environment.GetEnvironmentVariable("GAME_DEBUG_MODE") == "1";
             // Story texts show while the timeline goes on: their popup does not pause the game.
             M.UI.storyTextPopup.pauseGame = false;
             // The objectives panel animates through its own Animator.
@@ -160,6 +190,8 @@ public static class Host
         {
             EngineLoop.Step();
         }
+        // The content's objects start in the next frame.
+        Frames(1);
     }
 
     public static void Frames(int count)
@@ -214,7 +246,13 @@ public static class Host
         }
         if (command == "key" && words.Length > 1)
         {
-            Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+            KeyCode key;
+            if (!Enum.TryParse(words[1], out key))
+            {
+                Console.WriteLine("Unknown input: " + line);
+                return true;
+            }
+            Input.PressKey(key);
             Frames(1);
             return true;
         }

@@ -6,7 +6,7 @@ using Xunit;
 public class ContentFlowTests
 {
     [Fact]
-    public void EpilogueEndsInTheGameEndCreditsWhichFinishWhenLeft()
+    public void EpilogueEndsInTheGameEndCreditsWhichEndOnTheMap()
     {
         BootedGame.ToMainMenu();
         List<string> credits = new List<string>();
@@ -22,13 +22,83 @@ public class ContentFlowTests
             Assert.True(BootedGame.RunUntil(() => M.MM.GetContentType == MainManager.ContentType.CutsceneCredits));
             Assert.Equal("0_2", M.MM.LevelID);
             Assert.Equal(MainManager.ContentType.CutsceneOutro, M.MM.GetSourceContentType);
-            BootedGame.ToMainMenu();
+            Host.Frames(1);
+            Assert.Equal(MainManager.ContentType.MapMenu, M.MM.GetContentType);
             Assert.Equal(new[] { "started True", "finished" }, credits);
         }
         finally
         {
             M.EM.CreditsStarted -= started;
             M.EM.CreditsFinished -= finished;
+            BootedGame.ToMainMenu();
+        }
+    }
+
+    [Fact]
+    public void EpiloguesIntroReplayedFromThePreviewReturnsToTheMapWithThePreview()
+    {
+        BootedGame.ToMainMenu();
+        M.MM.PlayContent(MainManager.ContentType.MapMenu);
+        try
+        {
+            // What a scene preview slot does for the epilogue's intro.
+            M.UI.PreservePopup(M.UI.scenePreviewPopup);
+            M.LM.targetTimelineType = LevelManager.TimelineType.Intro;
+            M.MM.PlayLevel("0_2", LevelManager.TimelineType.Intro);
+
+            Assert.True(BootedGame.RunUntil(() => M.MM.GetContentType == MainManager.ContentType.CutsceneOutro));
+            Assert.True(BootedGame.RunUntil(() => M.MM.GetContentType == MainManager.ContentType.MapMenu));
+            Assert.Equal(MainManager.ContentType.CutsceneOutro, M.MM.GetSourceContentType);
+            Assert.True(M.UI.scenePreviewPopup.isOpen);
+        }
+        finally
+        {
+            M.LM.timelineTypeToFinishAfter = LevelManager.TimelineType.Summary;
+            BootedGame.ToMainMenu();
+        }
+    }
+
+    /// <summary>
+    /// The level's scene is not written, so the test holds its Root with the level's sounds.
+    /// </summary>
+    [Fact]
+    public void LevelLoadsItsScenesAndSoundsAndLeavingItEndsIt()
+    {
+        BootedGame.ToMainMenu();
+        GameObject location = new GameObject("01_village", typeof(Root.Root), typeof(ClipSet));
+        AudioClip door = new AudioClip { name = "door" };
+        location.GetComponent<ClipSet>().clips = new[] { door };
+        List<string> events = new List<string>();
+        System.Action<TimelineEvent> started = timelineEvent => events.Add(timelineEvent.GetType().Name);
+        TextWriter console = System.Console.Out;
+        StringWriter output = new StringWriter();
+        System.Console.SetOut(output);
+        try
+        {
+            // What Root does when the level's scene is opened directly.
+            MainManager.SceneName = "1_1";
+            M.MM.PlayNextContent();
+
+            Assert.True(BootedGame.RunUntil(() => M.MM.GetContentType == MainManager.ContentType.GamePlay));
+            Assert.Contains("Scene '01_village' couldn't be loaded", output.ToString());
+            Assert.Same(location, M.MM.levelObject);
+            Assert.Same(door, location.GetComponent<ClipSet>().GetAudio("door"));
+
+            // What the settings' map button confirms.
+            M.MM.PlayContent(MainManager.ContentType.MapMenu, MainManager.ContentType.GamePlay, true);
+            M.EM.TimelineEventStarted += started;
+            Host.Frames(300);
+            Assert.Empty(events);
+            // Root's level plays once; the next content is the main menu.
+            M.MM.PlayNextContent();
+            Assert.Equal(MainManager.ContentType.MainMenu, M.MM.GetContentType);
+        }
+        finally
+        {
+            System.Console.SetOut(console);
+            M.EM.TimelineEventStarted -= started;
+            Object.Destroy(location);
+            BootedGame.ToMainMenu();
         }
     }
 

@@ -5,7 +5,7 @@ using Xunit;
 public class ProfileTests
 {
     [Fact]
-    public void NewProfileIsSavedPlaysThePrologueAndCanBeDeleted()
+    public void NewProfileIsSavedPlaysThePrologueAndIsSwitchedAndDeletedInThePopup()
     {
         BootedGame.ToMainMenu();
         int slots = M.PP.GetSlotsCount();
@@ -26,17 +26,32 @@ public class ProfileTests
             Assert.Equal("Bob", reloaded.GetCurrentName());
             Assert.Equal(slots + 1, reloaded.GetSlotsCount());
 
-            // What the change-profile popup's delete confirmation does.
-            M.PP.DeleteSlot(slots);
+            BootedGame.ToMainMenu();
+            Host.Execute("send UIManager/mainMenu OnClickOpenProfile");
+            Host.Execute("click UIManager/changeProfilePopup/profile0/button");
+            Host.Execute("click UIManager/changeProfilePopup/okButton");
+            Assert.Equal(M.PP.GetSlotsNames()[0], M.PP.GetCurrentName());
+            Host.Execute("send UIManager/mainMenu OnClickOpenProfile");
+            Host.Execute("click UIManager/changeProfilePopup/profile" + slots + "/button");
+            Host.Execute("click UIManager/changeProfilePopup/okButton");
+            Assert.Equal("Bob", M.PP.GetCurrentName());
+
+            // Bob, selected and last, is deleted: the one before is selected, at the next start
+            // too, and the settings and the consent stay.
+            Host.Execute("send UIManager/mainMenu OnClickOpenProfile");
+            Host.Execute("click UIManager/changeProfilePopup/deleteProfileButton");
+            Host.Execute("click UIManager/confirmationPopup/confirmButton");
             Assert.Equal(M.PP.GetSlotsNames()[slots - 1], M.PP.GetCurrentName());
+            Assert.Equal(slots - 1, PlayerPrefs.GetInt("selectedSlot"));
             Assert.DoesNotContain("Bob", new PlayerProfile().GetSlotsNames());
+            Assert.True(C.PRIVACY_POLICY_ACCEPTED);
+            Assert.Equal(C.DEFAULT_MUSIC_VOLUME, PlayerPrefs.GetFloat(C.MUSIC_VOLUME_KEY));
         }
         finally
         {
             M.EM.ContentLoaded -= loaded;
-            // Deleting a profile clears every PlayerPrefs key, the privacy consent too (reported);
-            // the consent is given back as at start.
-            M.CFG.publishingManager.Init();
+            // A popup without its animation closes at once only when asked to.
+            M.UI.confirmationPopup.Close(true);
             BootedGame.ToMainMenu();
         }
     }

@@ -32,15 +32,44 @@ public class SettingsTests
         Assert.Equal(M.MM.OriginalResolution.width, Screen.width);
     }
 
+    /// <summary>
+    /// The settings popup as the first scene holds it, started as UIManager starts it.
+    /// </summary>
     [Fact]
-    public void OpeningSettingsResetsAnInvalidDifficultyToNormal()
+    public void SavedWindowedModeIsAppliedAtTheStart()
+    {
+        BootedGame.Boot();
+        PlayerPrefs.SetInt(C.FULLSCREEN_KEY, 0);
+        SettingsPopup settings = null;
+        try
+        {
+            EngineLoop.LoadSceneObjects(() => settings = new GameObject("settings", typeof(SettingsPopup)).GetComponent<SettingsPopup>(), () => { });
+            settings.Init();
+
+            Assert.False(Screen.fullScreen);
+        }
+        finally
+        {
+            Object.Destroy(settings.gameObject);
+            M.UI.settingsPopup.fullscreenToggle.isOn = false;
+            M.UI.settingsPopup.fullscreenToggle.isOn = true;
+        }
+    }
+
+    [Fact]
+    public void DifficultyTogglesShowAndSetOneDifficultyAndAnInvalidOneIsResetToNormal()
     {
         BootedGame.ToMainMenu();
         M.PP.SetCurrentDifficulty(5);
 
         Host.Execute("click UIManager/mainMenu/settingsButton");
-
         Assert.Equal(1, M.PP.GetCurrentDifficulty());
+        Assert.Equal(new[] { false, true, false }, System.Array.ConvertAll(M.UI.settingsPopup.difficultyToggles, t => t.isOn));
+
+        Host.Execute("click UIManager/settingsPopup/difficulty2");
+        Assert.Equal(2, M.PP.GetCurrentDifficulty());
+        Assert.Equal(new[] { false, false, true }, System.Array.ConvertAll(M.UI.settingsPopup.difficultyToggles, t => t.isOn));
+        M.PP.SetCurrentDifficulty(1);
         BootedGame.ToMainMenu();
     }
 

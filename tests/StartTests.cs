@@ -33,4 +33,37 @@ public class StartTests
         Assert.Contains("ContentLoaded GamePlay 1_1", output);
         Assert.Contains("TimelineEvent TimelineEventOBJECTIVE", output);
     }
+
+    /// <summary>
+    /// In a process of its own: no level has played yet.
+    /// </summary>
+    [Fact]
+    public void FirstClickOpensTheSettingsWhoseCreditsEndInTheMainMenuAndABadKeyIsReported()
+    {
+        string output = BootedGame.RunStart(BootedGame.NewFolder(),
+            "click UIManager/mainMenu/settingsButton",
+            "click UIManager/settingsPopup/creditsButton",
+            "key NotAKey",
+            "frames 1");
+
+        Assert.Matches("ContentLoaded CutsceneCredits[^>]*ContentLoaded MainMenu", output);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("Unknown input: key NotAKey", output);
+    }
+
+    [Fact]
+    public void DebugModeSettingTurnsTheDebugToolsOn()
+    {
+        System.Environment.SetEnvironmentVariable("GAME_DEBUG_MODE", "1");
+        try
+        {
+            string output = BootedGame.RunStart(BootedGame.NewFolder(), "key BackQuote");
+
+            Assert.Matches(@"> key BackQuote\s+PopupShow", output);
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("GAME_DEBUG_MODE", null);
+        }
+    }
 }

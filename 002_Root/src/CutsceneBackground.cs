@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -20,8 +21,33 @@ public class CutsceneBackground : MenuBackground
         PlayCutscene();
     }
     
+    /// <summary>
+    /// Plays the cutscenes in turn; after the last the credits end.
+    /// </summary>
     private void PlayCutscene()
     {
+        if (_cutsceneID < cutscenes.Length)
+        {
+            cutscenes[_cutsceneID].Play(OnCutsceneEnd);
+        }
+        else
+        {
+            StartCoroutine(EndCredits());
+        }
+    }
 
+    private void OnCutsceneEnd()
+    {
+        _cutsceneID++;
+        PlayCutscene();
+    }
+
+    /// <summary>
+    /// The content goes on from the next frame, once the credits have been shown.
+    /// </summary>
+    private IEnumerator EndCredits()
+    {
+        yield return null;
+        M.MM.PlayContentAfterCredits();
     }
 }

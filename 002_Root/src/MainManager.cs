@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Starts the game: brings up every manager, reads the main, translation and level sheets, loads
@@ -71,6 +72,7 @@ public class MainManager : MonoBehaviour
     public GameObject levelObject;
     public AssetBundle splashScreenAssetBundle;
     public List<AssetBundle> ActorsAssetBundles = new List<AssetBundle>();
+    public List<AssetBundle> LevelSceneAssetBundles = new List<AssetBundle>();
 
     #endregion
 
@@ -87,6 +89,8 @@ public class MainManager : MonoBehaviour
     private AssetBundle _fontAssetBundle;
     private AssetBundle _animatorSkinsAssetBundle;
     private AssetBundle _levelMiniaturesAssetBundle;
+
+    private readonly List<string> _levelScenes = new List<string>();
 
     #endregion
 
@@ -156,6 +160,8 @@ public class MainManager : MonoBehaviour
 
     private IEnumerator InitCoroutine()
     {
+        // The first scene's objects start first: the managers' Init hides the popups and menus.
+        yield return null;
         C.LOG_FILE_NAME = "log_" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + ".csv";
         OriginalResolution = Screen.currentResolution;
 
@@ -225,7 +231,10 @@ public class MainManager : MonoBehaviour
     {
         if (SceneName != "")
         {
-            PlayLevel(SceneName, LevelManager.TimelineType.Summary);
+            // Root's level is played once.
+            string levelId = SceneName;
+            SceneName = "";
+            PlayLevel(levelId, LevelManager.TimelineType.Summary);
         }
         else if (PlayerPrefs.GetInt(C.CONTINUE_AFTER_RESTART_KEY, 0) == 1)
         {
@@ -269,6 +278,18 @@ public class MainManager : MonoBehaviour
 
     private void ShowContent(ContentType content, ContentType source)
     {
+        // A content change away from a level ends the level first.
+        if (IsLevelContent(_content) && !IsLevelContent(content))
+        {
+            EndLevel();
+        }
+        // The gameplay menu shows over the credits and reads the level: before any level has
+        // played, the player's current one.
+        if (content == ContentType.CutsceneCredits && LevelID == "")
+        {
+            LevelID = M.PP.GetCurrentLevel();
+        }
+
         if (_content == ContentType.CutsceneCredits && content != ContentType.CutsceneCredits)
         {
             M.EM.OnCreditsFinished();
@@ -283,7 +304,7 @@ public class MainManager : MonoBehaviour
 
         if (content == ContentType.CutsceneCredits)
         {
-            M.EM.OnCreditsStarted(source == ContentType.CutsceneOutro || source == ContentType.Paywall);
+            M.EM.OnCreditsStarted(IsGameEnd(source));
         }
 
         // A level's timeline lifts the curtain itself.
@@ -299,6 +320,14 @@ public class MainManager : MonoBehaviour
     private static bool IsLevelContent(ContentType content)
     {
         return content == ContentType.GamePlay || content == ContentType.CutsceneIntro || content == ContentType.CutsceneOutro;
+    }
+
+    /// <summary>
+    /// The credits after the epilogue or the paywall end the game.
+    /// </summary>
+    private static bool IsGameEnd(ContentType creditsSource)
+    {
+        return creditsSource == ContentType.CutsceneOutro || creditsSource == ContentType.Paywall;
     }
 
     public void ReplayContent()
@@ -373,7 +402,9 @@ public class MainManager : MonoBehaviour
 
     public void PlayContentAfterCutscene()
     {
-        if (LevelID == EPILOGUE_LEVEL_ID)
+        bool playedThrough = M.LM.timelineTypeToFinishAfter == LevelManager.TimelineType.Summary;
+
+        if (playedThrough && LevelID == EPILOGUE_LEVEL_ID)
         {
             PlayContent(ContentType.CutsceneCredits, _content);
         }
@@ -383,13 +414,48 @@ public class MainManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// After the credits' last cutscene: the game-end credits lead back to the map, the others to
+    /// the main menu.
+    /// </summary>
+    public void PlayContentAfterCredits()
+    {
+        PlayContent(IsGameEnd(_sourceContent) ? ContentType.MapMenu : ContentType.MainMenu, ContentType.CutsceneCredits, true);
+    }
+
     #endregion
 
     #region Level
 
+    /// <summary>
+    /// Under a demo, a level past its last one ends the demo instead; cutscenes play.
+    /// </summary>
     public void PlayLevel(string levelId, LevelManager.TimelineType finishAfter)
     {
+        IPublishingManager publishingManager = M.CFG.publishingManager;
+        List<string> levels = new List<string>(LevelSheet.rows.Keys);
+
+        if (publishingManager.IsDemo && LevelSheet.rows[levelId].type != "CS" && levels.IndexOf(levelId) > levels.IndexOf(publishingManager.DemoLastLevel))
+        {
+            publishingManager.HandleDemoEnd(_content);
+            return;
+        }
         StartCoroutine(PlayLevelCoroutine(levelId, finishAfter));
+    }
+
+    /// <summary>
+    /// Stops the level's timelines and actors and unloads its scenes.
+    /// </summary>
+    private void EndLevel()
+    {
+        M.LM.StopAllCoroutines();
+        M.LM.Clear();
+        for (int i = 0; i < _levelScenes.Count; i++)
+        {
+            SceneManager.UnloadSceneAsync(_levelScenes[i]);
+        }
+        _levelScenes.Clear();
+        UnloadAssetBundlesFromList(ref LevelSceneAssetBundles);
     }
 
     private IEnumerator PlayLevelCoroutine(string levelId, LevelManager.TimelineType finishAfter)
@@ -397,6 +463,10 @@ public class MainManager : MonoBehaviour
         IsLoadingScene = true;
         Debug.Log("PlayLevel " + levelId);
         M.UI.CloseOpenPopups();
+        if (IsLevelContent(_content))
+        {
+            EndLevel();
+        }
 
         LevelSheet.LevelSheetData levelData = LevelSheet.rows[levelId];
         int location;
@@ -405,7 +475,6 @@ public class MainManager : MonoBehaviour
         LevelID = levelId;
         LocationNo = location;
         LevelNo = level;
-        SceneName = levelId;
         PlayerPrefs.SetString(C.CONTINUE_SCENE_NAME_KEY, levelId);
         M.LM.timelineTypeToFinishAfter = finishAfter;
 
@@ -442,8 +511,35 @@ public class MainManager : MonoBehaviour
             yield return null;
         }
 
+        // The level's scenes, added to the first one; from their bundles when assets come from
+        // bundles. A scene that is not there is reported and the level goes on without it.
+        foreach (string scene in levelData.locations)
+        {
+            if (C.IF_LOAD_ASSETS_FROM_BUNDLES)
+            {
+                yield return M.DWM.RequestAssetBundle((C.ASSET_BUNDLE_SCENE_PREFIX + scene).ToLower(), bundle =>
+                {
+                    if (bundle != null)
+                    {
+                        LevelSceneAssetBundles.Add(bundle);
+                    }
+                });
+            }
+            AsyncOperation loading = SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
+            if (loading != null)
+            {
+                yield return loading;
+                _levelScenes.Add(scene);
+            }
+        }
+
         Root.Root levelRoot = FindObjectOfType<Root.Root>();
         levelObject = levelRoot != null ? levelRoot.gameObject : null;
+        ClipSet levelClipSet = levelObject != null ? levelObject.GetComponentInChildren<ClipSet>() : null;
+        if (levelClipSet != null)
+        {
+            levelClipSet.Init();
+        }
 
         // The bar fills over C.LOADING_SCREEN_MIN_TIME at least.
         while (loadingMenu.LoadingBarInProgress)

@@ -433,14 +433,14 @@ public class PlayerProfile
     /// <summary>
     /// Saves the current player preferences for all slots and the global settings
     /// </summary>
-    /// <param name="cleanFirst">If player prefs should be cleared first - it should be done whenever a slot changes otherwise there would be memory leakage.</param>
+    /// <param name="cleanFirst">If the slots' player prefs should be cleared first - it should be done whenever a slot changes otherwise there would be memory leakage.</param>
     public void Save(bool cleanFirst = false)
     {
         // Only keys 0..Count-1 are written below, so after a slot is removed, the key of the old
-        // last index would stay and be reloaded by the constructor. DeleteAll clears it, but it
-        // also removes every other PlayerPrefs key.
+        // last index would stay and be reloaded by the constructor: the slot keys are cleared.
         if (cleanFirst) 
-            PlayerPrefs.DeleteAll();
+            for (int r = 0; r < maxSlots; r++)
+                PlayerPrefs.DeleteKey("PlayerProfile" + r);
         PlayerPrefs.SetString("version", version);
         PlayerPrefs.SetInt("selectedSlot", selectedSlot);
         PlayerPrefs.SetInt("FIRST_LAUNCH_KEY", firstLaunch ? 1 : 0);
@@ -475,10 +475,12 @@ public class PlayerProfile
 
         Save(true);
         // When the removed slot was the last index, selectedSlot now points one past the end, so
-        // the new last slot is selected instead.
+        // the new last slot is selected instead, read back from what was just saved, and the
+        // selection is saved.
         if (slots.Count == selectedSlot)
         { 
             SelectLastSlot();
+            Save();
         }
     }
 

@@ -235,9 +235,9 @@ namespace UnityEngine
             Set(key, value);
         }
 
-        public static void DeleteAll()
+        public static void DeleteKey(string key)
         {
-            Values.Clear();
+            Values.Remove(key);
             Save();
         }
 
@@ -603,14 +603,32 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
+    public enum LoadSceneMode
+    {
+        Single,
+        Additive
+    }
+
     /// <summary>
-    /// Scenes are not written: loading one, at the next frame, unloads every object.
+    /// Scenes are not written: loading one, at the next frame, unloads every object; loading one
+    /// by name reports it as not there, as Unity does, so none is ever loaded to be unloaded.
     /// </summary>
     public static class SceneManager
     {
         public static void LoadScene(int sceneBuildIndex)
         {
             EngineLoop.RequestScene(sceneBuildIndex);
+        }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        {
+            Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+            return null;
+        }
+
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
+        {
+            throw new ArgumentException("Scene to unload is invalid");
         }
     }
 }

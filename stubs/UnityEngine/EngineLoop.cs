@@ -503,6 +503,11 @@ namespace UnityEngine
                 }
                 foreach (MonoBehaviour mb in pending)
                 {
+                    // One made inactive by an earlier Start waits until it is active again.
+                    if (!mb.destroyed && !mb.isActiveAndEnabled)
+                    {
+                        continue;
+                    }
                     _pendingStart.Remove(mb);
                     if (!mb.destroyed && !mb.started)
                     {

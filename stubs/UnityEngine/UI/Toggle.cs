@@ -17,7 +17,7 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged = new ToggleEvent();
 
         private ToggleGroup m_Group;
-        private bool m_IsOn;
+        private bool m_IsOn = true;
 
         public ToggleGroup group
         {
