@@ -50,6 +50,7 @@ public class BalanceManager : MonoBehaviour
     private float satisfactionCash = default;
     private float satisfactionDropSpeed = default;
     private float simpleServiceDropSpeed = default;
+    private float simpleServiceThinkTime = default;
 	private float critterShowTime = default;
 	private float critterHideTime = default;
 
@@ -108,7 +109,6 @@ public class BalanceManager : MonoBehaviour
 		SetBalanceConfigParams();
 		SetBalanceSheetParams();
 		
-		// No field of this name exists, so this call changes nothing.
 		SetParameter("simpleServiceThinkTime");
 	}
 

@@ -310,10 +310,10 @@ public class GameplayManager : MonoBehaviour {
 
 		foreach (Order o in cust.orders) {
 		
-			// Each order's base is cust.order.OrderSize times ScorePerItem, truncated, then scaled
+			// Each order's base is its own OrderSize times ScorePerItem, truncated, then scaled
 			// by a multiplier that grows by the increment per order. With base 10 and increment
 			// 0.5, three orders give 10 + 15 + 20 = 45.
-			int tempScore = (int)(cust.order.OrderSize * M.BM.ScorePerItem);
+			int tempScore = (int)(o.OrderSize * M.BM.ScorePerItem);
 			tempScore = Mathf.CeilToInt(tempScore*multiplier);
 			value += tempScore;
 			multiplier += multIncrease;

@@ -218,6 +218,7 @@ public class LevelButton : MonoBehaviour
         if (levelData != null && levelData.current && !levelData.unlockAnimationPlayed)
         {
             ChangeEnvironment(levelData.enviroBefore, false);
+            MarkUnlockAnimationAsPlayed();
 
             if (_animator != null)
             {
@@ -230,7 +231,6 @@ public class LevelButton : MonoBehaviour
             }
 
             SetButtonState("Current");
-            MarkUnlockAnimationAsPlayed();
         }
     }
 

@@ -83,7 +83,7 @@ public class SummaryPopup : Popup
         OpenArt(currentDifficulty);
         
         // OpenAnimation sets the score text to "0", so the score is written after it.
-        OpenAnimation(M.GM.score, M.GM.CritterFound, M.GM.currentSideObjective.Success);
+        OpenAnimation(M.GM.score, M.GM.CritterFound, M.GM.currentSideObjective != null && M.GM.currentSideObjective.Success);
 
         scoreCount.text = M.GM.score.ToString();
 
