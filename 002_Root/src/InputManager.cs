@@ -756,9 +756,7 @@ public class InputManager : MonoBehaviour {
 					OperativeTarget operativeTarget = M.HM.GetOperativeTarget(order, item, ref counter, ref topPrority);
 
 					if (operativeTarget == null) {
-						// Returns and does not continue, so one item without a target ends the
-						// pass and later orders add no priorities.
-						return;
+						continue;
 					}
 
 					if (!_operativeTargetPriorities.ContainsKey(operativeTarget)) {

@@ -534,7 +534,7 @@ public class Operative : PathWalker
 			{
 				im = e.operativeTarget.GetComponent<ItemMaker>();
 				if (im != null)
-					itemIsHandled = im.recipes.Find(r => r.output == it) != null;
+					itemIsHandled |= im.recipes.Find(r => r.output == it) != null;
 			}
 		}
 

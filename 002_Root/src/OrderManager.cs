@@ -23,8 +23,7 @@ public class OrderManager : MonoBehaviour {
 		orderCount = 0;
 		orders.Clear();
 
-		// The points are appended rather than the list being replaced, so calling Init again adds
-		// the found points a second time.
+		orderPoints = new List<OrderTarget>();
 		OrderTarget[] points = FindObjectsOfType<OrderTarget>();
 		foreach (OrderTarget point in points) {
 			orderPoints.Add(point);

@@ -224,7 +224,7 @@ public class ServicePoint : OperativeTarget
 
     private void Bill(PathWalker walker, Action onFinish)
     {
-    	_orderTarget.customer.paid = true;
+    	_orderTarget.customer.Pay();
 
         onFinish();
     }

@@ -317,12 +317,14 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The input state that the host (the start) feeds: a key pressed is down for one frame. No
-    /// mouse button is pressed and every axis is at rest.
+    /// The input state that the host (the start) feeds: a key pressed is down for one frame, a
+    /// mouse button released is up for one frame (a click's end at mousePosition). No mouse
+    /// button is held and every axis is at rest.
     /// </summary>
     public static class Input
     {
         private static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
+        private static readonly HashSet<int> _mouseButtonsUp = new HashSet<int>();
 
         public static Vector3 mousePosition { get; set; }
 
@@ -364,9 +366,14 @@ namespace UnityEngine
             return false;
         }
 
+        public static void ReleaseMouseButton(int button)
+        {
+            _mouseButtonsUp.Add(button);
+        }
+
         public static bool GetMouseButtonUp(int button)
         {
-            return false;
+            return _mouseButtonsUp.Contains(button);
         }
 
         public static float GetAxis(string axisName)
@@ -377,6 +384,7 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             _keysDown.Clear();
+            _mouseButtonsUp.Clear();
         }
     }
 
