@@ -22,8 +22,9 @@ public class Minigame : MonoBehaviour
 	{	
 		timelineEvent = te;
 
-		// Elements are initialised before OnInit so subclasses can rely on their click callbacks.
-		foreach(MinigameElement element in GetComponentsInChildren<MinigameElement>()) {
+		// Elements are initialised before OnInit so subclasses can rely on their click callbacks;
+		// hidden ones too, as MinigameManager hides a minigame until it starts.
+		foreach(MinigameElement element in GetComponentsInChildren<MinigameElement>(true)) {
 			element.Init();
 		}
 

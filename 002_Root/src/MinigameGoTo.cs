@@ -122,7 +122,9 @@ public class MinigameGoTo : Minigame
         }
 
         operative.targetLock = false;
-        CheckMinigameFinish(skip);  
+        // A skip has finished the minigame already.
+        if (!skip)
+            CheckMinigameFinish(skip);  
     }
 
     private void CheckMinigameFinish(bool skip)
@@ -141,8 +143,8 @@ public class MinigameGoTo : Minigame
     {
         foreach (var target in targets)
         {
-            // The iterator is created but never started, so none of its body runs here.
-            OnReachTarget(target);
+            // Run by the level manager: the skip hides this minigame, which would stop it.
+            M.LM.StartCoroutine(OnReachTarget(target, true));
         }
         base.OnMinigameSkip();
     }

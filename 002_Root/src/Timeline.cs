@@ -1501,7 +1501,7 @@ public class Timeline : MonoBehaviour
         }
 
         bool showTutorial;
-        M.LM.GetCurrentShowTutorial(out showTutorial);
+        M.PP.GetCurrentShowTutorial(out showTutorial);
 
         // The TUTORIAL event stops the clock and blocks input for the tutorial.
         if (currentTE == _tutorialEvent)

@@ -75,7 +75,7 @@ public class TimelineEventTUTORIAL : TimelineEvent
     /// </summary>
     public void Finish(bool value)
     {
-        M.LM.SetCurrentShowTutorial(value);
+        M.PP.SetCurrentShowTutorial(value);
         Finish();
     }
 
@@ -87,7 +87,7 @@ public class TimelineEventTUTORIAL : TimelineEvent
         }
 
         bool stop;
-        M.LM.GetCurrentShowTutorial(out stop);
+        M.PP.GetCurrentShowTutorial(out stop);
         // Answering no skips the following skipLines timeline lines.
         if (!stop)
         {
