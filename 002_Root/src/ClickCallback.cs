@@ -33,7 +33,8 @@ using UnityEngine.EventSystems;
         eventData.selectedObject = gameObject;
 
         if(callback != null) {
-            // The callback gets a fresh event data object, not the one with selectedObject set.
+            // The callback gets a fresh event data object; its selectedObject is the event
+            // system's, which the line above set.
             callback.Invoke(new BaseEventData(EventSystem.current));
         }
 
