@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>
@@ -65,39 +64,6 @@ public class LevelRuleTests
             Assert.Equal(coins + 2, M.PP.GetCoins());
             Assert.Equal("1_2", M.PP.GetCurrentLevel());
             Assert.True(M.PP.IsLevelUnlocked("1_2"));
-        }
-    }
-
-    [Fact]
-    public void MapShowsTheNewlyUnlockedLevelAndPlaysItsUnlockOnce()
-    {
-        using (LevelScene level = new LevelScene())
-        {
-            LocationPopup popup = M.UI.mapMenu.locationPopup;
-            LevelButton[] buttons = popup.levelButtons;
-            // The village's level button, as the map's scene holds it: a skinned button, no Animator.
-            LevelButton button = level.Add(popup.gameObject, "levelButton", typeof(Root.SkinableButton), typeof(LevelButton)).GetComponent<LevelButton>();
-            popup.levelButtons = new[] { button };
-            popup.Init();
-            try
-            {
-                // What completing 1_1 does.
-                M.PP.SetCurrentLevel("1_2");
-                Host.Execute("send UIManager/mainMenu OnClickPlay");
-
-                // What the village's marker on the map does.
-                popup.locationName = "01_village";
-                popup.Open();
-
-                Assert.Equal("1_2", button.levelName);
-                Assert.True(M.PP.GetLevelData("1_2").unlockAnimationPlayed);
-            }
-            finally
-            {
-                popup.levelButtons = buttons;
-                Object.Destroy(button.gameObject);
-                popup.Init();
-            }
         }
     }
 

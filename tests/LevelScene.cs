@@ -122,13 +122,11 @@ internal sealed class LevelScene : IDisposable
     }
 
     /// <summary>
-    /// The level ended as leaving it ends it, then back to the main menu without the objects,
-    /// orders and profile changes.
+    /// Back to the main menu (which ends the level) without the objects, orders and profile
+    /// changes.
     /// </summary>
     public void Dispose()
     {
-        M.LM.StopAllCoroutines();
-        M.LM.Clear();
         UnityEngine.Object.Destroy(root);
         _icons.ForEach(icon => UnityEngine.Object.Destroy(icon));
         BootedGame.ToMainMenu();

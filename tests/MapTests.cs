@@ -48,4 +48,38 @@ public class MapTests
             BootedGame.ToMainMenu();
         }
     }
+
+
+    /// <summary>
+    /// A level button as the map's scene may hold one, without Animator, for the level that the
+    /// last one's end unlocked.
+    /// </summary>
+    [Fact]
+    public void NewlyUnlockedLevelsButtonPlaysItsUnlockOnce()
+    {
+        using (LevelScene level = new LevelScene())
+        {
+            M.MM.PlayContent(MainManager.ContentType.MapMenu);
+            LocationPopup popup = M.UI.mapMenu.locationPopup;
+            LevelButton[] sceneButtons = popup.levelButtons;
+            LevelButton button = level.Add(popup.gameObject, "level0", typeof(LevelButton), typeof(Root.SkinableButton)).GetComponent<LevelButton>();
+            popup.levelButtons = new[] { button };
+            try
+            {
+                // What completing 1_1 does.
+                M.PP.SetCurrentLevel("1_2");
+                popup.locationName = "01_village";
+                popup.Init();
+                popup.Open();
+
+                Assert.Equal("1_2", button.levelName);
+                Assert.True(M.PP.GetLevelData("1_2").unlockAnimationPlayed);
+            }
+            finally
+            {
+                Object.Destroy(button.gameObject);
+                popup.levelButtons = sceneButtons;
+            }
+        }
+    }
 }
