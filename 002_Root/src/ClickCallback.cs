@@ -33,9 +33,7 @@ using UnityEngine.EventSystems;
         eventData.selectedObject = gameObject;
 
         if(callback != null) {
-            // The callback gets a fresh event data object; its selectedObject is the event
-            // system's, which the line above set.
-            callback.Invoke(new BaseEventData(EventSystem.current));
+            callback.Invoke(eventData);
         }
 
         var actions = GetActions(mouseEventType);
