@@ -298,7 +298,7 @@ namespace obrario
     /// Declaration order sets the values read from native code: Dismissed is 0 and
     /// CompletedWithReward is 1.
     /// </summary>
-    public enum AdPresentationState
+    public enum AdPresentationState : byte
     {
         Dismissed,
         CompletedWithReward
@@ -308,7 +308,7 @@ namespace obrario
     /// Member order is the wire value, so inserting or reordering members changes what native codes
     /// mean.
     /// </summary>
-    public enum AdResult
+    public enum AdResult : byte
     {
         AdPresented,
         NotLoadedYet,
