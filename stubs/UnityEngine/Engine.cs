@@ -1,11 +1,13 @@
 // Stand-in for Unity's engine services: Time, Debug, Application, PlayerPrefs, Screen,
 // SystemInfo, Display, Input, Resources, AssetBundle, Gizmos, GL and the script attributes.
 // Paths come from environment settings (GAME_DATA_PATH, GAME_STREAMING_ASSETS_PATH,
-// GAME_PERSISTENT_DATA_PATH), PlayerPrefs are kept in a file, Debug writes to stdout.
+// GAME_PERSISTENT_DATA_PATH), PlayerPrefs are kept in a file, Debug writes to stdout, internet
+// reachability is whether the machine has a network.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Net.NetworkInformation;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -143,11 +145,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// This machine is offline.
+        /// Whether this machine has a network (an interface up besides loopback).
         /// </summary>
         public static NetworkReachability internetReachability
         {
-            get { return NetworkReachability.NotReachable; }
+            get { return NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
         }
 
         public static void OpenURL(string url)

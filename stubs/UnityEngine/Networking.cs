@@ -1,8 +1,11 @@
-// Stand-in for UnityEngine.Networking: UnityWebRequest and its download handlers. This machine is
-// offline: a request to a host completes at once with an error; a local file (a file:// URL or a
-// path) is read.
+// Stand-in for UnityEngine.Networking: UnityWebRequest and its download handlers. A request runs
+// in the background over HTTP (System.Net.Http), or reads a local file (a file:// URL or a path),
+// and is done on a later frame, as in Unity; an HTTP error status is the request's error.
 using System;
 using System.IO;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
@@ -46,8 +49,14 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest
     {
+        private static readonly HttpClient Client = new HttpClient();
+
         private readonly string _url;
-        private bool _sent;
+        private Task<byte[]> _body;
+        private int _sentFrame;
+        private bool _done;
+        private string _error;
+        private long _downloadedBytes;
 
         public UnityWebRequest(string url)
         {
@@ -55,12 +64,40 @@ namespace UnityEngine.Networking
         }
 
         public DownloadHandler downloadHandler { get; set; }
-        public string error { get; private set; }
-        public ulong downloadedBytes { get; private set; }
 
+        public string error
+        {
+            get { return isDone ? _error : null; }
+        }
+
+        public ulong downloadedBytes
+        {
+            get { return (ulong)Interlocked.Read(ref _downloadedBytes); }
+        }
+
+        /// <summary>
+        /// Done on a frame after the one that sent it, once the body has arrived; the download
+        /// handler then holds it.
+        /// </summary>
         public bool isDone
         {
-            get { return _sent; }
+            get
+            {
+                if (!_done && _body != null && _body.IsCompleted && Time.frameCount > _sentFrame)
+                {
+                    _done = true;
+                    if (_error == null && downloadHandler != null)
+                    {
+                        downloadHandler.bytes = _body.Result;
+                        DownloadHandlerTexture textureHandler = downloadHandler as DownloadHandlerTexture;
+                        if (textureHandler != null)
+                        {
+                            textureHandler.texture = new Texture2D { name = Path.GetFileNameWithoutExtension(_url) };
+                        }
+                    }
+                }
+                return _done;
+            }
         }
 
         public static UnityWebRequest Get(string uri)
@@ -68,37 +105,65 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(uri) { downloadHandler = new DownloadHandler() };
         }
 
-        /// <summary>
-        /// Completes the request now: a local file is read into the download handler; anything
-        /// else fails as a request to a host does offline.
-        /// </summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            _sent = true;
-            string path = LocalPath(_url);
-            if (path == null)
+            _sentFrame = Time.frameCount;
+            _body = Task.Run(Download);
+            UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation();
+            operation.done = () => isDone;
+            return operation;
+        }
+
+        /// <summary>
+        /// The body, counted into downloadedBytes as it arrives; null with the error set when the
+        /// request fails.
+        /// </summary>
+        private async Task<byte[]> Download()
+        {
+            try
             {
-                error = "Cannot resolve destination host";
-            }
-            else if (!File.Exists(path))
-            {
-                error = "Cannot connect to destination host";
-            }
-            else
-            {
-                byte[] bytes = File.ReadAllBytes(path);
-                downloadedBytes = (ulong)bytes.Length;
-                if (downloadHandler != null)
+                string path = LocalPath(_url);
+                Stream body;
+                if (path != null)
                 {
-                    downloadHandler.bytes = bytes;
-                    DownloadHandlerTexture textureHandler = downloadHandler as DownloadHandlerTexture;
-                    if (textureHandler != null)
+                    body = File.OpenRead(path);
+                }
+                else
+                {
+                    HttpResponseMessage response = await Client.GetAsync(_url, HttpCompletionOption.ResponseHeadersRead);
+                    if (!response.IsSuccessStatusCode)
                     {
-                        textureHandler.texture = new Texture2D { name = Path.GetFileNameWithoutExtension(path) };
+                        _error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
+                        return null;
                     }
+                    body = await response.Content.ReadAsStreamAsync();
+                }
+                using (body)
+                {
+                    MemoryStream data = new MemoryStream();
+                    byte[] buffer = new byte[16384];
+                    int read;
+                    while ((read = await body.ReadAsync(buffer, 0, buffer.Length)) > 0)
+                    {
+                        data.Write(buffer, 0, read);
+                        Interlocked.Add(ref _downloadedBytes, read);
+                    }
+                    return data.ToArray();
                 }
             }
-            return new UnityWebRequestAsyncOperation();
+            catch (HttpRequestException e)
+            {
+                _error = e.HttpRequestError == HttpRequestError.NameResolutionError ? "Cannot resolve destination host" : "Cannot connect to destination host";
+            }
+            catch (IOException)
+            {
+                _error = "Cannot connect to destination host";
+            }
+            catch (InvalidOperationException)
+            {
+                _error = "Cannot resolve destination host";
+            }
+            return null;
         }
 
         private static string LocalPath(string url)
