@@ -1,5 +1,7 @@
-// Stands in for the publisher SDK's Promotion binding. No promotion is shown: enforce returns at
-// once and reports the promotion closed.
+// Stands in for the publisher SDK's Promotion binding. No promotion is shown: enforce logs the
+// game event, returns at once and reports the promotion closed.
+using UnityEngine;
+
 namespace obrario
 {
     /// <summary>
@@ -16,6 +18,7 @@ namespace obrario
 
         public static void enforce(PromotionEvent promotionEvent, ClosedCallbackDelegate closedCallback)
         {
+            Debug.Log("Promotion: " + promotionEvent.name + ", none shown");
             if (closedCallback != null)
             {
                 closedCallback();

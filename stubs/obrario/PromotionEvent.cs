@@ -7,7 +7,7 @@ namespace obrario
     /// </summary>
     public class PromotionEvent
     {
-        private readonly string name;
+        internal readonly string name;
         private readonly Level level;
 
         private PromotionEvent(string name, Level level)
