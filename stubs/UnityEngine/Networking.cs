@@ -159,8 +159,9 @@ namespace UnityEngine.Networking
             {
                 _error = "Cannot connect to destination host";
             }
-            catch (InvalidOperationException)
+            catch (Exception)
             {
+                // A URL that names no host.
                 _error = "Cannot resolve destination host";
             }
             return null;
