@@ -72,7 +72,6 @@ public class MainManager : MonoBehaviour
     public GameObject levelObject;
     public AssetBundle splashScreenAssetBundle;
     public List<AssetBundle> ActorsAssetBundles = new List<AssetBundle>();
-    public List<AssetBundle> LevelSceneAssetBundles = new List<AssetBundle>();
 
     #endregion
 
@@ -91,6 +90,7 @@ public class MainManager : MonoBehaviour
     private AssetBundle _levelMiniaturesAssetBundle;
 
     private readonly List<string> _levelScenes = new List<string>();
+    private List<AssetBundle> _levelSceneAssetBundles = new List<AssetBundle>();
 
     #endregion
 
@@ -455,7 +455,7 @@ public class MainManager : MonoBehaviour
             SceneManager.UnloadSceneAsync(_levelScenes[i]);
         }
         _levelScenes.Clear();
-        UnloadAssetBundlesFromList(ref LevelSceneAssetBundles);
+        UnloadAssetBundlesFromList(ref _levelSceneAssetBundles);
     }
 
     private IEnumerator PlayLevelCoroutine(string levelId, LevelManager.TimelineType finishAfter)
@@ -521,7 +521,7 @@ public class MainManager : MonoBehaviour
                 {
                     if (bundle != null)
                     {
-                        LevelSceneAssetBundles.Add(bundle);
+                        _levelSceneAssetBundles.Add(bundle);
                     }
                 });
             }
