@@ -92,7 +92,10 @@ public static class FirstScene
             }
             // The credits' background: its cutscenes are art, which is not here.
             creditsBackground = new GameObject("creditsBackground", typeof(CutsceneBackground)).GetComponent<CutsceneBackground>();
-            new GameObject(typeof(MainConfig).Name, typeof(MainConfig), typeof(DefaultPublishingManager));
+            // The publishing manager that the publisher's scene holds on the MainConfig object.
+            Type publishingManager = Setting("GAME_PUBLISHING_MANAGER") == typeof(PellaNoPublishingManager).Name
+                ? typeof(PellaNoPublishingManager) : typeof(DefaultPublishingManager);
+            new GameObject(typeof(MainConfig).Name, typeof(MainConfig), publishingManager);
             foreach (Type config in Configs)
             {
                 new GameObject(config.Name, config);
@@ -112,8 +115,40 @@ public static class FirstScene
             ((ChangeProfilePopup)M.UI.changeProfilePopup).profilesLayout = profileSlots;
             M.UI.settingsPopup.difficultyToggles = difficultyToggles;
             creditsBackground.contentType = MainManager.ContentType.CutsceneCredits;
-            // Debug mode is a switch of the scene's MainConfig; the start reads it from a setting.
-            UnityEngine.Object.FindObjectOfType<MainConfig>().debugMode = Environment.GetEnvironmentVariable("GAME_DEBUG_MODE") == "1";
+            // Debug mode, the demo and the downloads are values of the scene's MainConfig and its
+            // publishing manager; the start reads them from settings.
+            MainConfig mainConfig = UnityEngine.Object.FindObjectOfType<MainConfig>();
+            mainConfig.debugMode = Setting("GAME_DEBUG_MODE") == "1";
+            string demoLastLevel = Setting("GAME_DEMO_LAST_LEVEL");
+            DefaultPublishingManager defaultManager = mainConfig.GetComponent<DefaultPublishingManager>();
+            if (defaultManager != null)
+            {
+                Set(defaultManager, "_demoLastLevel", demoLastLevel);
+                Set(defaultManager, "demoEndContent", Enum.Parse(typeof(C.DemoEndContentType), Setting("GAME_DEMO_END", "Outro")));
+            }
+            else
+            {
+                PellaNoPublishingManager publishersManager = mainConfig.GetComponent<PellaNoPublishingManager>();
+                Set(publishersManager, "_defaultDemoLastLevel", demoLastLevel);
+                Set(publishersManager, "_isDemo", demoLastLevel != "");
+            }
+            string requiredDownload = Setting("GAME_REQUIRED_DOWNLOAD");
+            ulong downloadSize = ulong.Parse(Setting("GAME_DOWNLOAD_SIZE", "0"), CultureInfo.InvariantCulture);
+            Set(mainConfig, "_externalBundleHostURL", Setting("GAME_BUNDLE_HOST_URL"));
+            Set(mainConfig, "_versionNumberString", Setting("GAME_VERSION"));
+            Set(mainConfig, "_requireDemoDownload", requiredDownload == "demo");
+            Set(mainConfig, "_demoDownloadByteSize", requiredDownload == "demo" ? downloadSize : 0UL);
+            Set(mainConfig, "_requireFullDownload", requiredDownload == "full");
+            Set(mainConfig, "_fullDownloadByteSize", requiredDownload == "full" ? downloadSize : 0UL);
+            // Each popup's Animator: its in and out animations end with their events (the
+            // settings and language popups close through OnClose).
+            foreach (Popup popup in UnityEngine.Object.FindObjectsOfType<Popup>())
+            {
+                RuntimeAnimatorController animation = new RuntimeAnimatorController();
+                animation.AddState("InState", "OnOpenAnimationFinish");
+                animation.AddState("OutState", popup is SettingsPopup || popup is LanguagePopup ? "OnClose" : "OnAnimationFinish");
+                popup.gameObject.AddComponent<Animator>().runtimeAnimatorController = animation;
+            }
             // Story texts show while the timeline goes on: their popup does not pause the game.
             M.UI.storyTextPopup.pauseGame = false;
             // The objectives panel animates through its own Animator.
@@ -147,6 +182,14 @@ public static class FirstScene
     private static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    /// <summary>
+    /// A setting of the environment, or its default.
+    /// </summary>
+    private static string Setting(string name, string fallback = "")
+    {
+        return Environment.GetEnvironmentVariable(name) ?? fallback;
     }
 
     private static GameObject Child(GameObject parent, string name, params Type[] components)

@@ -87,8 +87,8 @@ public class DownloadTests
     }
 
     /// <summary>
-    /// Open and not closed: popups keep isOpen until their out animation ends, which a blank scene
-    /// has none of.
+    /// Open and not closing: a popup leaves the open popups as it starts to close, before its out
+    /// animation ends.
     /// </summary>
     private static bool Shown(Popup popup)
     {

@@ -50,7 +50,7 @@ public class ProfileTests
         finally
         {
             M.EM.ContentLoaded -= loaded;
-            // A popup without its animation closes at once only when asked to.
+            // Closed at once, should the test have stopped while it was open.
             M.UI.confirmationPopup.Close(true);
             BootedGame.ToMainMenu();
         }

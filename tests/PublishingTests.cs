@@ -48,8 +48,9 @@ public class PublishingTests
             Assert.False(M.UI.mainMenu.playButton.gameObject.activeSelf);
             Host.Execute("click UIManager/privacyPolicyPopup/_acceptButton");
             Assert.True(C.PRIVACY_POLICY_ACCEPTED);
-            // What the consent popup's close leads to at a start.
-            BootedGame.ToMainMenu();
+            // The popup's close animation ends and the main menu plays again, now with consent.
+            Assert.True(BootedGame.RunUntil(() => M.UI.mainMenu.playButton.gameObject.activeSelf));
+            Assert.False(M.UI.privacyPolicyPopup.gameObject.activeSelf);
 
             Host.Execute("click UIManager/mainMenu/purchaseButton");
             Assert.Contains("Promotion: PayWallCancel, none shown\nAppsFlyer: event paywall_shown {from=main_menu}", log.ToString());

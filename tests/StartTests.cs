@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using Xunit;
 
 public class StartTests
@@ -54,16 +56,76 @@ public class StartTests
     [Fact]
     public void DebugModeSettingTurnsTheDebugToolsOn()
     {
-        System.Environment.SetEnvironmentVariable("GAME_DEBUG_MODE", "1");
+        string output = RunStartWith(new[] { "GAME_DEBUG_MODE=1" }, BootedGame.NewFolder(), "key BackQuote");
+
+        Assert.Matches(@"> key BackQuote\s+PopupShow", output);
+    }
+
+    /// <summary>
+    /// The consent popup's close animation ends, and its accept plays the main menu again.
+    /// </summary>
+    [Fact]
+    public void PublishersManagerSettingAsksConsentFirstAndItsDemoOffersThePurchase()
+    {
+        string output = RunStartWith(new[] { "GAME_PUBLISHING_MANAGER=PellaNoPublishingManager", "GAME_DEMO_LAST_LEVEL=1_1" }, BootedGame.NewFolder(),
+            "click UIManager/privacyPolicyPopup/_acceptButton",
+            "text UIManager/newProfilePopup/nameInput Anna",
+            "click UIManager/newProfilePopup/acceptButton",
+            "click UIManager/mainMenu/purchaseButton");
+
+        Assert.Matches(@"PopupShow privacyPolicyPopup\s+ContentLoaded MainMenu\s+> click \S+\s+PopupShow newProfilePopup\s+ContentLoaded MainMenu", output);
+        Assert.Contains("AppsFlyer: event paywall_shown {from=main_menu}", output);
+    }
+
+    [Fact]
+    public void DemoSettingsEndTheDefaultManagersDemoWithThePaywall()
+    {
+        string output = RunStartWith(new[] { "GAME_DEMO_LAST_LEVEL=1_1", "GAME_DEMO_END=Paywall" }, BootedGame.NewFolder(),
+            "text UIManager/newProfilePopup/nameInput Anna",
+            "click UIManager/newProfilePopup/acceptButton",
+            "click UIManager/mainMenu/purchaseButton");
+
+        Assert.Contains("> click UIManager/mainMenu/purchaseButton\nContentLoaded Paywall", output);
+    }
+
+    /// <summary>
+    /// Folders holding a version's stamp, as an earlier install leaves it.
+    /// </summary>
+    [Fact]
+    public void DownloadSettingsAskAnOlderInstallForTheUpdate()
+    {
+        string[] settings = { "GAME_VERSION=2", "GAME_REQUIRED_DOWNLOAD=full", "GAME_DOWNLOAD_SIZE=40000000" };
+        string older = BootedGame.NewFolder();
+        string current = BootedGame.NewFolder();
+        Directory.CreateDirectory(Path.Combine(older, "AssetsVersion"));
+        Directory.CreateDirectory(Path.Combine(current, "AssetsVersion"));
+        File.WriteAllText(Path.Combine(older, "AssetsVersion", "full.txt"), "1");
+        File.WriteAllText(Path.Combine(current, "AssetsVersion", "full.txt"), "2");
+
+        Assert.Contains("ContentLoaded MainMenu\nPopupShow confirmationPopup", RunStartWith(settings, older));
+        Assert.DoesNotContain("PopupShow confirmationPopup", RunStartWith(settings, current));
+    }
+
+    /// <summary>
+    /// The start with these settings, NAME=value, for its run only.
+    /// </summary>
+    private static string RunStartWith(string[] settings, string persistentFolder, params string[] lines)
+    {
+        foreach (string setting in settings)
+        {
+            string[] pair = setting.Split('=');
+            Environment.SetEnvironmentVariable(pair[0], pair[1]);
+        }
         try
         {
-            string output = BootedGame.RunStart(BootedGame.NewFolder(), "key BackQuote");
-
-            Assert.Matches(@"> key BackQuote\s+PopupShow", output);
+            return BootedGame.RunStart(persistentFolder, lines);
         }
         finally
         {
-            System.Environment.SetEnvironmentVariable("GAME_DEBUG_MODE", null);
+            foreach (string setting in settings)
+            {
+                Environment.SetEnvironmentVariable(setting.Split('=')[0], null);
+            }
         }
     }
 }

@@ -237,16 +237,36 @@ namespace UnityEngine
         public float length { get; internal set; }
     }
 
+    /// <summary>
+    /// An animator controller as the editor makes it, holding only its states: the trigger that
+    /// enters each one and the animation event that its clip ends with (AddState is the stand-in's
+    /// own way to make one; a clip's length is art, which is not here).
+    /// </summary>
     public class RuntimeAnimatorController : Object
     {
+        private readonly Dictionary<string, string> _endEvents = new Dictionary<string, string>();
+
+        public void AddState(string trigger, string endEvent)
+        {
+            _endEvents[trigger] = endEvent;
+        }
+
+        internal bool TryGetEndEvent(string trigger, out string endEvent)
+        {
+            return _endEvents.TryGetValue(trigger, out endEvent);
+        }
     }
 
     /// <summary>
-    /// Holds its parameters; a blank controller has no states, so a state lasts no time.
+    /// Holds its parameters. A trigger enters its controller's state of that name, ending the one
+    /// before unfinished; the state's clip plays until a later frame, and its end event then goes
+    /// to the object's scripts. A blank controller has no states, so a state lasts no time.
     /// </summary>
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        private string _endEvent;
+        private int _enteredFrame;
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
@@ -275,6 +295,25 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             _values[name] = true;
+            string endEvent;
+            if (runtimeAnimatorController != null && runtimeAnimatorController.TryGetEndEvent(name, out endEvent))
+            {
+                _endEvent = endEvent;
+                _enteredFrame = Time.frameCount;
+            }
+        }
+
+        /// <summary>
+        /// The frame's animation step: a state entered on an earlier frame has played its clip.
+        /// </summary>
+        internal void Advance()
+        {
+            if (_endEvent != null && enabled && Time.frameCount > _enteredFrame)
+            {
+                string endEvent = _endEvent;
+                _endEvent = null;
+                gameObject.SendMessage(endEvent);
+            }
         }
 
         public void ResetTrigger(string name)

@@ -62,8 +62,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame: Start for new scripts, Update, coroutines and Invoke, LateUpdate, the
-        /// end of the frame, then what was destroyed this frame goes.
+        /// One frame: Start for new scripts, Update, coroutines and Invoke, animations, LateUpdate,
+        /// the end of the frame, then what was destroyed this frame goes.
         /// </summary>
         public static void Step()
         {
@@ -77,6 +77,10 @@ namespace UnityEngine
             RunStarts();
             RunCoroutines(false);
             RunInvocations();
+            foreach (Object animator in FindActive(typeof(Animator)))
+            {
+                ((Animator)animator).Advance();
+            }
             SendToAll("LateUpdate");
             RunCoroutines(true);
             RunDestroys();
