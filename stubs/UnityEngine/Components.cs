@@ -1,6 +1,7 @@
 // Stand-in for Unity's built-in components and assets: cameras, canvases, renderers, colliders
 // and 2D physics queries, the Animator and AudioSource (they hold state, nothing is drawn or
-// heard), and the blank art assets (Sprite, Texture, Material, Font, AudioClip, ...).
+// heard; an Animator's states end with their animation events), and the blank art assets
+// (Sprite, Texture, Material, Font, AudioClip, ...).
 using System;
 using System.Collections.Generic;
 
