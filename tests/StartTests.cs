@@ -113,7 +113,7 @@ public class StartTests
     {
         foreach (string setting in settings)
         {
-            string[] pair = setting.Split('=');
+            string[] pair = setting.Split('=', 2);
             Environment.SetEnvironmentVariable(pair[0], pair[1]);
         }
         try
