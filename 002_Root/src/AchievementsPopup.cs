@@ -128,6 +128,7 @@ public class AchievementsPopup : ScrollableListPopup
         // Stops the auto scroll before unlocking every unseen row at once, so the rows do not
         // unlock twice.
         StopAllCoroutines();
+        SetScrollRect(false);
 
         foreach (AchievementsPopupRow row in unseenAchievementRows)
         {
