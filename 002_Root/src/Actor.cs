@@ -87,7 +87,8 @@ public class Actor : MonoBehaviour
             skeletonAnimation.ClearState();
             // Init subscribes once here and SetSkeleton subscribes again after every Initialize,
             // because Initialize rebuilds AnimationState and drops earlier handlers.
-            skeletonAnimation.AnimationState.Start += (TE) => OnAnimationStarted(TE, TE.Animation.Name);
+            skeletonAnimation.AnimationState.Start -= HandleAnimationStart;
+            skeletonAnimation.AnimationState.Start += HandleAnimationStart;
         }
 
         if (sitLegs != null) sitLegs.enabled = false;
@@ -270,7 +271,7 @@ public class Actor : MonoBehaviour
         // Initialize(true) rebuilds the skeleton and its AnimationState from the new asset, so the
         // current clip is lost and must be set again by the caller.
         skeletonAnimation.Initialize(true);
-        skeletonAnimation.AnimationState.Start += (TE) => OnAnimationStarted(TE, TE.Animation.Name);
+        skeletonAnimation.AnimationState.Start += HandleAnimationStart;
         // Update(0) applies the pose immediately, so the new skeleton does not render one frame in
         // its setup state.
         skeletonAnimation.Update(0);
@@ -551,6 +552,11 @@ public class Actor : MonoBehaviour
         M.EM.OnAnimationStarted(this, trackEntry);
     }
 
+    private void HandleAnimationStart(TrackEntry TE)
+    {
+        OnAnimationStarted(TE, TE.Animation.Name);
+    }
+
     public void OnAnimationEnded(TrackEntry trackEntry, string animationName = "")
     {
         M.EM.OnAnimationEnded(this, trackEntry);
@@ -674,6 +680,7 @@ public class Actor : MonoBehaviour
                     // A slot without an attachment reinitializes the skeleton, resetting every
                     // slot's attachment and the animation state.
                     skeletonAnimation.Initialize(true);
+                    skeletonAnimation.AnimationState.Start += HandleAnimationStart;
                 }
             }
 
