@@ -143,7 +143,7 @@ public class AnimationViewer : MonoBehaviour
             {
                 actorsUsedInViewerOnlyAssetBundles.Add(actorAssetBundle);
             }
-            actorObject = actorAssetBundle.LoadAsset<GameObject>(actorName);
+            actorObject = actorAssetBundle.LoadAsset<GameObject>(actorPrefabName);
         }
         else
         {
