@@ -120,9 +120,9 @@ public class AudioManager : MonoBehaviour
 		_fadeOutMusic = music1;
 		_fadeInMusic = music2;
 		
-		// With no stored value the volume reads as 0.
-		SetMusicVolume(PlayerPrefs.GetFloat("MUSIC_VOLUME_KEY"));
-		SetSoundVolume(PlayerPrefs.GetFloat("SOUND_VOLUME_KEY"));
+		// With no stored value the volume is the default the settings popup shows.
+		SetMusicVolume(PlayerPrefs.GetFloat("MUSIC_VOLUME_KEY", C.DEFAULT_MUSIC_VOLUME));
+		SetSoundVolume(PlayerPrefs.GetFloat("SOUND_VOLUME_KEY", C.DEFAULT_SOUND_VOLUME));
 
 		// Handlers are added on every call with no removal, so calling Init twice plays each sound
 		// twice.
@@ -490,6 +490,7 @@ public class AudioManager : MonoBehaviour
 			{
 				_fadeOutMusic.clip = null;
 				_fadeInMusic.clip = _musicList[0];
+				_musicIndex = 1 % _musicList.Count;
 
 				_fadeInMusic.Play();
 				_crossFadeCoroutine = StartCoroutine(CrossFade(fadeInMusicDuration));
