@@ -232,6 +232,7 @@ public class Bubble : MonoBehaviour
         _boxCollider = GetComponent<BoxCollider2D>();
         _currentTime = Time.time;
         _currentDeltaTime = 0;
+        _textBaseY = textRT.localPosition.y;
     }
 
     /// <summary>
@@ -626,9 +627,9 @@ public class Bubble : MonoBehaviour
                     bubbleRT.sizeDelta = bubbleSize;
                     backgroundsRT.sizeDelta = new Vector2(textRT.sizeDelta.x + globalMargin.x + textMargin.x + mindMargin.x,
                         textT.preferredHeight + globalMargin.y + textMargin.y + mindMargin.y + buttonYText.preferredHeight);
-                    // This offset is added to the current position, so each repeated UpdateByType
-                    // on this type moves the text up again.
-                    textRT.localPosition = new Vector3(textRT.localPosition.x, textRT.localPosition.y + buttonYText.preferredHeight / 2, textRT.localPosition.z);
+                    // This offset is added to the text's original position, so repeated
+                    // UpdateByType calls on this type give the same result.
+                    textRT.localPosition = new Vector3(textRT.localPosition.x, _textBaseY + buttonYText.preferredHeight / 2, textRT.localPosition.z);
                     rectangularI.sprite = normalBackground;
                     tipSimpleRT.gameObject.SetActive(true);
                     mindTipRT.gameObject.SetActive(false);
@@ -651,7 +652,7 @@ public class Bubble : MonoBehaviour
                     bubbleRT.sizeDelta = bubbleSize;
                     backgroundsRT.sizeDelta = new Vector2(textRT.sizeDelta.x + globalMargin.x + textMargin.x + mindMargin.x,
                         textT.preferredHeight + globalMargin.y + textMargin.y + mindMargin.y + buttonYText.preferredHeight);
-                    textRT.localPosition = new Vector3(textRT.localPosition.x, textRT.localPosition.y + buttonYText.preferredHeight / 2, textRT.localPosition.z);
+                    textRT.localPosition = new Vector3(textRT.localPosition.x, _textBaseY + buttonYText.preferredHeight / 2, textRT.localPosition.z);
                     rectangularI.sprite = normalBackground;
                     _tipRT.gameObject.SetActive(false);
                     rectangularRT.gameObject.SetActive(true);
@@ -1057,6 +1058,8 @@ public class Bubble : MonoBehaviour
             float _newWidth = bubbleSize.x;
             float _oldHeight = gameObject.GetComponent<RectTransform>().sizeDelta.y;
             float _newHeight = bubbleSize.y;
+            _scaleXMax = _newWidth;
+            _scaleYMax = _newHeight;
             iTween.ValueTo(gameObject, iTween.Hash(
                 "from", _oldWidth,
                 "to", _newWidth,
@@ -1123,6 +1126,8 @@ public class Bubble : MonoBehaviour
         float _newWidth = bubbleSize.x;
         float _oldHeight = gameObject.GetComponent<RectTransform>().sizeDelta.y;
         float _newHeight = bubbleSize.y;
+        _scaleXMax = _newWidth;
+        _scaleYMax = _newHeight;
         iTween.ValueTo(gameObject, iTween.Hash(
             "from", _oldWidth,
             "to", _newWidth,
@@ -1357,6 +1362,7 @@ public class Bubble : MonoBehaviour
     private float _currentTime;
     private float _currentDeltaTime;
     private float _scaleXMin, _scaleXMax, _scaleYMin, _scaleYMax;
+    private float _textBaseY;
     /// <summary>
     /// Flips the bubble by negating its scale and keeps the text at the object's own scale so it
     /// stays readable. SetWidth and SetHeight keep this sign.
