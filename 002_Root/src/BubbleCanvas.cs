@@ -274,8 +274,8 @@ public class BubbleCanvas : MonoBehaviour
         // Find character's local positions
         for (int i = 0; i < bubbles.Count; i++)
         {
-            // A destroyed bubble keeps default array entries but still reaches the final loop,
-            // which would then throw on it.
+            // A destroyed bubble keeps default array entries and is skipped again in the final
+            // loop.
             if (bubbles[i] == null)
                 continue;
 
@@ -431,6 +431,8 @@ public class BubbleCanvas : MonoBehaviour
 
         for (int i = 0; i < bubbles.Count; i++)
         {
+            if (bubbles[i] == null)
+                continue;
             // Bubbles receive their rect centre plus the speaker point.
             bubbles[i].SetPositions(targetLocalRects[i].center, characterLocalPositions[i]);
         }
@@ -440,7 +442,7 @@ public class BubbleCanvas : MonoBehaviour
     {
         for(int i = 0; i< bubbles.Count; i++)
         {
-            Destroy(bubbles[i].gameObject);
+            if (bubbles[i] != null) Destroy(bubbles[i].gameObject);
         }
         bubbles.Clear();
     }
