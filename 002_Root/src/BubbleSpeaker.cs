@@ -62,7 +62,10 @@ public class BubbleSpeaker : MonoBehaviour
                 _currentSpeakerTransform = cachedTransform;
             }
             if (_currentSpeakerTransform == null)
+            {
                 M.DM.LogWarning($"BubbleSpeaker {name} has no Bubble Point");
+                _currentSpeakerTransform = bubblePointTransform != null ? bubblePointTransform : cachedTransform;
+            }
 
             return _currentSpeakerTransform.position;
         }
