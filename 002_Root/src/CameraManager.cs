@@ -641,14 +641,15 @@ public class CameraManager : MonoBehaviour
         RawCameraPosition(_cameraTargetPosition);
         RawCameraSize(_cameraTargetSize);
 
-        if (_callback != null)
-        {
-            _callback();
-        }
-
-        // Callbacks fire once and are then cleared, including callbacks added by glides that were
-        // interrupted.
+        var callback = _callback;
+        // Callbacks fire once and are cleared before they run, including callbacks added by glides
+        // that were interrupted.
         _callback = null;
+
+        if (callback != null)
+        {
+            callback();
+        }
     }
 
     #endregion
