@@ -110,9 +110,10 @@ public class ChanceSheet : SheetTarget
             string macro = splitted[i];
             if (macro.Length < 1)
                 continue;
-            // A macro with no name after its number, such as "5%", yields a null key. Using that
-            // key as a dictionary key throws.
+            // A macro with no name after its number, such as "5%", yields a null key and is skipped.
             KeyValuePair<string, float> perc = ParseMacro(macro);
+            if (perc.Key == null)
+                continue;
 
             RandomExpr ret = null;
             if (!macros.TryGetValue(perc.Key, out ret))
