@@ -147,6 +147,10 @@ public class ChangeProfilePopup : Popup
     {
         // The popup closes first and reopens after either answer, unless the new-profile popup
         // opened in the meantime.
+        if (selectedProfileIndex < 0)
+        {
+            return;
+        }
         Close();
         M.UI.confirmationPopup.Open(
             () =>
