@@ -126,6 +126,7 @@ public class Customer : PathWalker
 		if (ot == null)
 		{
 			M.DM.Log("Target for customer: " + this.name + " is null");
+			return;
 		}
 		//If the target isn't null, check if it has a current customer or queue target, and set the param to that if so
 
