@@ -125,7 +125,7 @@ public class AnimationViewer : MonoBehaviour
 
         if (C.IF_LOAD_ASSETS_FROM_BUNDLES)
         {
-            string actorAssetBundleName = C.ConcatStrings("ab_", actorPrefabName).ToLower();
+            string actorAssetBundleName = C.ConcatStrings("ab_", actorPrefabName).ToLowerInvariant();
             // Reuses a bundle already loaded for the scene or for the viewer, since loading the
             // same bundle twice fails.
             AssetBundle actorAssetBundle = actorsUsedInSceneAssetBundles.Find(a => a.name == actorAssetBundleName);

@@ -216,9 +216,9 @@ public class DownloadManager : MonoBehaviour
             for (int i = 0; i < lines.Length; i++)
             {
                 // Strips the trailing carriage return from CRLF files so each name matches the
-                // file on the server. A trailing newline still yields an empty final entry.
+                // file on the server. Empty lines, such as the one after a trailing newline, are skipped.
                 if (lines[i].EndsWith("\r")) lines[i] = lines[i].Substring(0, lines[i].Length - 1);
-                fileNamesToDownload.Add(lines[i]);
+                if (lines[i].Trim().Length > 0) fileNamesToDownload.Add(lines[i]);
             }
         }
         else
@@ -289,6 +289,8 @@ public class DownloadManager : MonoBehaviour
             RequestDownloadAbort();
         }
 
+        IsDownloading = false;
+
         if (_abortRequested)
         {
             CleanupDownload();
@@ -297,8 +299,6 @@ public class DownloadManager : MonoBehaviour
         {
             if (onComplete != null) onComplete();
         }
-
-        IsDownloading = false;
     }
 
     List<FileInfo> GetExistingFiles(List<string> fileNames)
@@ -460,6 +460,13 @@ public class DownloadManager : MonoBehaviour
             _currentDownloadProgress = (float)(savedBytes + bundleWWW.downloadedBytes + manifestWWW.downloadedBytes) / (float)downloadSize;
             M.UI.downloadPopup.SetProgress(_currentDownloadProgress, false);
             yield return downloadWaitForSeconds;
+        }
+
+        if (_abortRequested)
+        {
+            bundleWWW.Abort();
+            manifestWWW.Abort();
+            yield break;
         }
 
         if (bundleWWW.error != null || manifestWWW.error != null)
@@ -650,7 +657,7 @@ public class DownloadManager : MonoBehaviour
 
         for (int i = 0; i < assetNames.Length; i++)
         {
-            bundleName = C.ConcatStrings(bundlePrefix, assetNames[i]).ToLower();
+            bundleName = C.ConcatStrings(bundlePrefix, assetNames[i]).ToLowerInvariant();
             // assetBundleManifest is only set by RequestAssetBundleManifest. It stays null if Init
             // has not finished or the manifest bundle failed to load.
             string[] dependencies = assetBundleManifest.GetAllDependencies(bundleName);

@@ -517,7 +517,7 @@ public class MainManager : MonoBehaviour
         {
             if (C.IF_LOAD_ASSETS_FROM_BUNDLES)
             {
-                yield return M.DWM.RequestAssetBundle((C.ASSET_BUNDLE_SCENE_PREFIX + scene).ToLower(), bundle =>
+                yield return M.DWM.RequestAssetBundle((C.ASSET_BUNDLE_SCENE_PREFIX + scene).ToLowerInvariant(), bundle =>
                 {
                     if (bundle != null)
                     {
@@ -564,7 +564,7 @@ public class MainManager : MonoBehaviour
         GameObject prefab = Resources.Load<GameObject>(prefabName);
         if (prefab == null)
         {
-            AssetBundle bundle = LoadAssetBundle((C.ASSET_BUNDLE_PREFIX + prefabName).ToLower());
+            AssetBundle bundle = LoadAssetBundle((C.ASSET_BUNDLE_PREFIX + prefabName).ToLowerInvariant());
             if (bundle != null)
             {
                 ActorsAssetBundles.Add(bundle);

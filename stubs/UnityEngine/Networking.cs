@@ -167,6 +167,18 @@ namespace UnityEngine.Networking
             return null;
         }
 
+        /// <summary>
+        /// Done at once with an error; the body still in flight is dropped.
+        /// </summary>
+        public void Abort()
+        {
+            if (!_done)
+            {
+                _error = "Request aborted";
+                _done = true;
+            }
+        }
+
         private static string LocalPath(string url)
         {
             Uri uri;
