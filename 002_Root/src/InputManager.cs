@@ -459,11 +459,16 @@ public class InputManager : MonoBehaviour {
 				this.controllerCursor.SetActive(true);
 				// Opening the cursor hands the stick over from the current map; closing it returns
 				// control to the map.
-				this._currentSelectableMap.Deactivate();
+				if (this._currentSelectableMap != null) {
+					this._currentSelectableMap.Deactivate();
+				}
 			}
 		} else if (rightBumperUp && controllerCursor.IsActive) {
 			this.controllerCursor.SetActive(false);
-			this._currentSelectableMap.Activate();
+
+			if (this._currentSelectableMap != null) {
+				this._currentSelectableMap.Activate();
+			}
 		}
 	}
 
