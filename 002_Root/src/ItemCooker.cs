@@ -208,8 +208,8 @@ public class ItemCooker : ItemMaker
 
 				// The output's maker is searched first for a recipe producing the output, then for
 				// one consuming it.
-				var recipeCooker = cookerOutputMaker.recipes.Find (r => r.output == _currentCookerRecipe.output);
-				if (recipeCooker == null) 
+				var recipeCooker = cookerOutputMaker != null ? cookerOutputMaker.recipes.Find (r => r.output == _currentCookerRecipe.output) : null;
+				if (recipeCooker == null && cookerOutputMaker != null) 
 				recipeCooker = cookerOutputMaker.recipes.Find (r => r.input == _currentCookerRecipe.output);
 
 				if (_currentCookerRecipe.output.type == Item.Type.Virtual) 
