@@ -13,6 +13,7 @@ public class ItemView : MonoBehaviour
     private GameObject _itemObject = null;
     private bool _isGhost = false;
     private Button _button = null;
+    private bool _removing = false;
 
     void Start()
     {
@@ -32,7 +33,7 @@ public class ItemView : MonoBehaviour
     public void RemoveInventoryItem()
     {
         // Ghost items are only previews and can't be discarded.
-        if (!_isGhost)
+        if (!_isGhost && !_removing)
         {
             StartCoroutine(RemoveItem());
         } 
@@ -101,6 +102,8 @@ public class ItemView : MonoBehaviour
         // the attempt instead.
         if (M.IN.TutorialBlockActive == false)
         {
+            _removing = true;
+            Item item = _currentItem;
             float _delayTime = 0.75f;
 
             // Animate the ugly image <3
@@ -114,10 +117,11 @@ public class ItemView : MonoBehaviour
 
             cancelMark.enabled = false;
 
-            // _currentItem is read after the wait, so a Refresh during that time changes which
-            // item is removed.
-            M.LM.operatives[0].RemoveInventoryItem(_currentItem);
-            M.EM.OnItemWasted(_currentItem);
+            // The item is taken before the wait, so a Refresh during that time doesn't change
+            // which item is removed.
+            M.LM.operatives[0].RemoveInventoryItem(item);
+            M.EM.OnItemWasted(item);
+            _removing = false;
         }
 
         else
@@ -128,6 +132,12 @@ public class ItemView : MonoBehaviour
 
     public void Clear()
     {
+        cancelMark.enabled = false;
+    }
+
+    void OnDisable()
+    {
+        _removing = false;
         cancelMark.enabled = false;
     }
 }
