@@ -245,7 +245,7 @@ public class LevelSheet : SheetTarget
             data = new LevelSheetData
             {
                 level = SheetReader.ReduceWhiteSpaces(row[_levelIx].ToString()),
-                type = row.Count > _typeIx ? SheetReader.ReduceWhiteSpaces(row[_typeIx].ToString()) : "",
+                type = _typeIx != -1 && row.Count > _typeIx ? SheetReader.ReduceWhiteSpaces(row[_typeIx].ToString()) : "",
 			    locations = locations,
                 chapter = SheetReader.ReduceWhiteSpaces(row[_chapterIx].ToString()),
                 enviroBefore = SheetReader.ReduceWhiteSpaces(row[_enviroBeforeIx].ToString()),
