@@ -388,7 +388,11 @@ public class MinigameDRAGANDDROP : MinigamePopup
 
         StoryPopup popup = GetStoryPopup();
         if(popup != null)
+        {
+            foreach (var cb in popup.closeButton)
+                cb.onClick.RemoveListener(OnCloseMiniGameByX);
             popup.CloseWithoutCallback();
+        }
         gameObject.SetActive(false);
         M.UI.gamePlayMenu.skipButton.gameObject.SetActive(true);
 

@@ -24,7 +24,7 @@ public class MinigamePopup : Minigame
 
 	/// <summary>
 	/// The close buttons belong to a shared popup selected by popupType, so every listener added
-	/// here stays on that shared popup.
+	/// for this minigame is kept on that shared popup only while it runs.
 	/// </summary>
 	public override void OnInit (string[] actors, string animaName, string txt)
 	{
@@ -34,7 +34,7 @@ public class MinigamePopup : Minigame
 		if(popup != null) {
 
 			foreach (var cb in popup.closeButton) {
-				cb.onClick.AddListener(OnCloseMiniGameByX);
+				cb.onClick.RemoveListener(OnCloseMiniGameByX);
 			}
 		}
 
@@ -56,6 +56,13 @@ public class MinigamePopup : Minigame
 		base.OnMinigameStart();
 
 		StoryPopup popup = GetStoryPopup();
+
+		if(popup != null) {
+			foreach (var cb in popup.closeButton) {
+				cb.onClick.RemoveListener(OnCloseMiniGameByX);
+				cb.onClick.AddListener(OnCloseMiniGameByX);
+			}
+		}
 
 		ShowCloseButton(closable);
 
@@ -107,8 +114,12 @@ public class MinigamePopup : Minigame
 	{ 
 		StoryPopup popup = GetStoryPopup();
 		// Closes without a callback so the Open callback does not fire a second time.
-		if(popup != null)
+		if(popup != null) {
+			foreach (var cb in popup.closeButton) {
+				cb.onClick.RemoveListener(OnCloseMiniGameByX);
+			}
 			popup.CloseWithoutCallback();
+		}
 	
 		base.OnMinigameFinish();
 	}
