@@ -120,7 +120,7 @@ public class MinigameRotatePuzzle : MinigamePopup
         {
             // A piece counts as solved when its z angle is within _rotationTolerance degrees of 0.
             // With no pieces, the puzzle finishes at once.
-            result = result && Mathf.Abs(button.transform.rotation.eulerAngles.z) <= _rotationTolerance;
+            result = result && Mathf.Abs(Mathf.DeltaAngle(0f, button.transform.rotation.eulerAngles.z)) <= _rotationTolerance;
             if (!result) return;
         }
 

@@ -36,6 +36,13 @@ namespace UnityEngine
             if (delta < -180f) delta += 360f;
             return a + delta * Clamp01(t);
         }
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = (target - current) % 360f;
+            if (delta > 180f) delta -= 360f;
+            if (delta <= -180f) delta += 360f;
+            return delta;
+        }
         public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
         public static float MoveTowards(float current, float target, float maxDelta)
         {
