@@ -350,7 +350,12 @@ public class Movement : MonoBehaviour {
         if(_isFinalTarget)
         {
             Stop();
+            var delta = _target - transform.position;
             transform.position = _target;
+            foreach(var t in attachedTransforms)
+            {
+                t.position += delta;
+            }
         }
 
         direct = false;
