@@ -69,6 +69,14 @@ public class NodeGraph : MonoBehaviour
       }
    }
    public struct Edge { public Node from; public Node to; public Node.Dir dir; public float length; }
+   private class DuplicateKeyComparer : IComparer<float>
+   {
+      public int Compare(float a, float b)
+      {
+         int c = a.CompareTo(b);
+         return c == 0 ? 1 : c;
+      }
+   }
    /// <summary>
    /// Guide trees are built lazily per destination and cached until the next CollectEdges.
    /// </summary>
@@ -91,11 +99,11 @@ public class NodeGraph : MonoBehaviour
    {
       Dictionary<Node, Guide> guides = new Dictionary<Node, Guide>();
       guides[n] = null;
-      SortedList<float, Edge> workingList = new SortedList<float, Edge>();
+      SortedList<float, Edge> workingList = new SortedList<float, Edge>(new DuplicateKeyComparer());
       foreach(Edge e in _incomingEdges[n])
       {
-         // The sorted list is keyed by path length, so two edges of equal length cannot both be
-         // queued; the later one is only warned about.
+         // The sorted list is keyed by path length and admits equal keys, so edges of equal
+         // length are all queued.
          if(!workingList.ContainsKey(e.length))
          {
             workingList.Add(e.length, e);
@@ -131,8 +139,7 @@ public class NodeGraph : MonoBehaviour
             guides[e.from] = new Guide { dir = e.dir, distance = newLength };
             foreach(Edge ine in _incomingEdges[e.from])
             {
-               // Same key clash here: a second edge with an equal total length is silently
-               // dropped, so a node reachable only that way may get no guide.
+               // Edges with an equal total length are queued side by side here as well.
                try {
                workingList.Add(pathLength + ine.length, ine);
                } catch(Exception) {
