@@ -154,7 +154,7 @@ public class OperativeTarget : PathTarget
                 collider.enabled = false;
             }
         }
-        HandlePostInteractionTarget(InteractionType.Default, operative.targetLock);
+        HandlePostInteractionTarget(interactionType, operative.targetLock);
         onFinish.Invoke();
     }
 
