@@ -244,6 +244,9 @@ public class Order
 		Populate(customer.orderEvent.GetOrderFromSequence());
 		customer.SetSatisfaction(5);
 		_complete = false;
+		_firstService = true;
+		_fullOrder = false;
+		_giveFullOrderBonus = false;
 		M.OM.AddOrder(this);
 	}
 
