@@ -80,6 +80,8 @@ public class OrderSheet : ISheetTarget
 			if (macro.Length < 1)
 				continue;
 			KeyValuePair<string, float> perc = ParseMacro (macro);
+			if (perc.Key == null)
+				continue;
 
 			List<KeyValuePair<string, float>> ret = null;
 			if (!macros.TryGetValue (perc.Key, out ret)) {
