@@ -309,8 +309,8 @@ public class PlayerProfile
                 levelsData = C.GetValue<Dictionary<string, object>>(jsonDict, "levels", null);
                 achievementsData = C.GetValue(jsonDict, "achievements", new Dictionary<string, object>());
             }
-            // When the save has a levels entry, it replaces the level table entirely. Levels
-            // created by the constructor but absent from the save are dropped.
+            // When the save has a levels entry, it replaces the level table. Sheet levels
+            // absent from the save are added back with default data.
             if (levelsData != null)
             {
                 // Replace all levels with the decoded ones.
@@ -331,6 +331,11 @@ public class PlayerProfile
                         Debug.LogError(string.Format("Error casting LevelData{0}", e.Message));
                     }
                 } 
+                foreach (string level in M.MM.LevelSheet.rows.Keys)
+                {
+                    if (M.MM.LevelSheet.rows[level].type == "CS" || levels.ContainsKey(level)) continue;
+                    levels.Add(level, new LevelData());
+                }
             }
 
             // Initialize achievements dictionary, check if there are any new achievements compared to what was save to player prefs.
@@ -830,8 +835,8 @@ public class PlayerProfile
         // Test this on current level to be sure it hasnt been unlocked before.
         // Then get the next one.
         string nextLevel = GetNextLevel(levelName);
-        // For the last level, nextLevel is "" and IsLevelUnlocked("") is false.
-        if (!IsLevelUnlocked(nextLevel) && levelData.completed)
+        // For the last level, nextLevel is "" and no next level is set.
+        if (nextLevel != "" && !IsLevelUnlocked(nextLevel) && levelData.completed)
         {
             SetCurrentLevel(nextLevel);
             // We only want to have the location transition windows if we're heading to a new location.
