@@ -81,8 +81,8 @@ public class Popup : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays the out animation when one exists; the object is only deactivated later, in
-    /// OnAnimationFinish.
+    /// Plays the out animation when one exists, and the object is deactivated later, in
+    /// OnAnimationFinish; without an animator, OnAnimationFinish is called at the end of Close.
     /// </summary>
     public virtual void Close()
     {
@@ -107,6 +107,11 @@ public class Popup : MonoBehaviour
         // Removal is deferred through Invoke with a zero delay rather than done inline, so the
         // popup leaves M.UI.openPopups after the current call.
         Invoke("RemoveFromOpenPopups", 0);
+
+        if (isOpen && animator == null)
+        {
+            OnAnimationFinish();
+        }
     }
 
     private void RemoveFromOpenPopups()
