@@ -156,7 +156,8 @@ public class RandomExprParser
     pos = 0;
     limit = str.Length;
     object root = ParseExpressionList();
-    RandomExpr result = new RandomExpr(root);
+    RandomExpr single = root as RandomExpr;
+    RandomExpr result = new RandomExpr(single != null ? new List<RandomExpr> { single } : root);
     result.Normalize();
     if (result == null)
     {
@@ -299,7 +300,7 @@ public class RandomExprParser
         pos++;
       }
     }
-    float result = float.Parse(expr.Substring(start, pos - start), CultureInfo.InvariantCulture);
+    float result = float.Parse(expr.Substring(start, pos - start).TrimEnd('f'), CultureInfo.InvariantCulture);
     if (pos < limit && expr[pos] == '%')
     {
       // A percent suffix scales the weight, so "50%" equals 0.5.
