@@ -252,6 +252,10 @@ namespace Root
                 return;
             }
 
+            M.EM.ContentLoaded += (type, sourceType, level) =>
+            {
+                UISkin();
+            };
             UIGameSkin();
         }
 

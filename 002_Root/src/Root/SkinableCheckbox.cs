@@ -17,6 +17,7 @@ namespace Root
             base.OnEnable();
             if (!Application.isPlaying || !M.UI.Initialized || _skinned)
                 return;
+            M.EM.ContentLoaded += (type, sourceType, level) => UISkin();
             UIGameSkin();
         }
         /// <summary>

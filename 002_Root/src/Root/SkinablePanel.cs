@@ -15,6 +15,7 @@ namespace Root
         {
             if (!Application.isPlaying || !M.UI.Initialized || _skinned)
                 return;
+            M.EM.ContentLoaded += (type, sourceType, level) => UISkin();
             UIGameSkin();
         }
         public virtual void UIGameSkin()

@@ -12,6 +12,7 @@ namespace Root
             base.OnEnable();
             if (!Application.isPlaying || !M.UI.Initialized || _skinned)
                 return;
+            M.EM.ContentLoaded += OnContentLoaded;
             UIGameSkin();
         }
         /// <summary>

@@ -14,6 +14,7 @@ namespace Root
             // Also tolerates a missing UI manager, unlike the other skinnable widgets.
             if (!Application.isPlaying || M.UI == null || !M.UI.Initialized || _skinned)
                 return;
+            M.EM.ContentLoaded += OnContentLoaded;
             UIGameSkin();
         }
         public virtual void UISkin()

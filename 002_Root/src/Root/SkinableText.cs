@@ -23,6 +23,10 @@ namespace Root
 			// Skips edit mode, an uninitialised UI and text that is already skinned; Update keeps
 			// retrying every frame until the UI is ready.
 			if (!Application.isPlaying || !M.UI.Initialized || _skinned) return;
+			M.EM.ContentLoaded += (type, sourceType, level) =>
+			{
+				UISkin();
+			};
 			UIGameSkin();
 		}
 
