@@ -252,10 +252,7 @@ namespace Root
                 return;
             }
 
-            M.EM.ContentLoaded += (type, sourceType, level) =>
-            {
-                UISkin();
-            };
+            M.EM.ContentLoaded += OnContentLoaded;
             UIGameSkin();
         }
 
@@ -299,14 +296,21 @@ namespace Root
             }
 
             // Subscribed at most once, because _skinned is set by UIGameSkin just after. It
-            // re-skins on each content load using the location skin. The lambda is never
-            // unsubscribed.
-            M.EM.ContentLoaded += (type, sourceType, level) =>
-            {
-                UISkin();
-            };
+            // re-skins on each content load using the location skin, until OnDestroy.
+            M.EM.ContentLoaded += OnContentLoaded;
             UIGameSkin();
     
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            if (M.EM != null) M.EM.ContentLoaded -= OnContentLoaded;
+        }
+
+        private void OnContentLoaded(MainManager.ContentType type, MainManager.ContentType sourceType, string level)
+        {
+            UISkin();
         }
     }
 

@@ -17,7 +17,7 @@ namespace Root
             base.OnEnable();
             if (!Application.isPlaying || !M.UI.Initialized || _skinned)
                 return;
-            M.EM.ContentLoaded += (type, sourceType, level) => UISkin();
+            M.EM.ContentLoaded += OnContentLoaded;
             UIGameSkin();
         }
         /// <summary>
@@ -49,9 +49,20 @@ namespace Root
         {
             if (!Application.isPlaying || !M.UI.Initialized || _skinned)
                 return;
-            // The lambda is never removed, so it stays subscribed after the checkbox is destroyed.
-            M.EM.ContentLoaded += (type, sourceType, level) => UISkin();
+            // Paired with the unsubscribe in OnDestroy.
+            M.EM.ContentLoaded += OnContentLoaded;
             UIGameSkin();
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            if (M.EM != null) M.EM.ContentLoaded -= OnContentLoaded;
+        }
+
+        private void OnContentLoaded(MainManager.ContentType type, MainManager.ContentType sourceType, string level)
+        {
+            UISkin();
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Root
         {
             if (!Application.isPlaying || !M.UI.Initialized || _skinned)
                 return;
-            M.EM.ContentLoaded += (type, sourceType, level) => UISkin();
+            M.EM.ContentLoaded += OnContentLoaded;
             UIGameSkin();
         }
         public virtual void UIGameSkin()
@@ -37,9 +37,17 @@ namespace Root
         {
             if (!Application.isPlaying || !M.UI.Initialized || _skinned)
                 return;
-            // This handler is an anonymous lambda and cannot be unsubscribed.
-            M.EM.ContentLoaded += (type, sourceType, level) => UISkin();
+            // Paired with the unsubscribe in OnDestroy.
+            M.EM.ContentLoaded += OnContentLoaded;
             UIGameSkin();
+        }
+        protected void OnDestroy()
+        {
+            if (M.EM != null) M.EM.ContentLoaded -= OnContentLoaded;
+        }
+        private void OnContentLoaded(MainManager.ContentType type, MainManager.ContentType sourceType, string level)
+        {
+            UISkin();
         }
     }
 }
