@@ -16,7 +16,7 @@ namespace Root
             UIGameSkin();
         }
         /// <summary>
-        /// The chosen skin is resolved but not applied.
+        /// The chosen skin is resolved and applied.
         /// </summary>
         public virtual void UISkin()
         {
@@ -25,6 +25,8 @@ namespace Root
                 skin = M.UI.locationSkin.GetScrollbarkin(skinType, false);
             if (skin == null)
                 skin = _scrollbarSkin;
+            if (skin != null)
+                UISkin(skin);
         }
         public virtual void UIGameSkin()
         {
