@@ -24,6 +24,8 @@ namespace Root
                 skin = M.UI.locationSkin.GetSliderSkin(skinType, false);
             if (skin == null)
                 skin = _sliderSkin;
+            if (skin != null)
+                UISkin(skin);
         }
         public virtual void UIGameSkin()
         {
