@@ -23,10 +23,7 @@ namespace Root
 			// Skips edit mode, an uninitialised UI and text that is already skinned; Update keeps
 			// retrying every frame until the UI is ready.
 			if (!Application.isPlaying || !M.UI.Initialized || _skinned) return;
-			M.EM.ContentLoaded += (type, sourceType, level) =>
-			{
-				UISkin();
-			};
+			M.EM.ContentLoaded += OnContentLoaded;
 			UIGameSkin();
 		}
 
@@ -79,13 +76,22 @@ namespace Root
 		{
 			if (!Application.isPlaying || !M.UI.Initialized || _skinned) return;
 
-			// Runs at most once, because UIGameSkin sets _skinned and later frames return above.
-			M.EM.ContentLoaded += (type, sourceType, level) =>
-			{
-				UISkin();
-			};
+			// Runs at most once, because UIGameSkin sets _skinned and later frames return above;
+			// OnDestroy unsubscribes it.
+			M.EM.ContentLoaded += OnContentLoaded;
 
 			UIGameSkin();
+		}
+
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			if (M.EM != null) M.EM.ContentLoaded -= OnContentLoaded;
+		}
+
+		private void OnContentLoaded(MainManager.ContentType type, MainManager.ContentType sourceType, string level)
+		{
+			UISkin();
 		}
 	}
 }
