@@ -215,22 +215,26 @@ public class SelectableSlot: MonoBehaviour
 
     /// <summary>
     /// The active object is re-evaluated on every Select call. The cached reference is what later
-    /// button events are sent to. When no object is active the frame is left untouched and the
+    /// button events are sent to. When no object is active on select the frame is left untouched and the
     /// previous cache is replaced with null.
     /// </summary>
     public void Select(bool selectValue)
     {
+        SelectableObject previousSelectableObject = _activeSelectableObject;
         _activeSelectableObject = GetActiveStation();
-        if (_activeSelectableObject == null)
+        if (_activeSelectableObject == null && selectValue)
             return;
 
         if (selectValue)
         {
             _activeSelectableObject.Select();
         }
-        else if (_activeSelectableObject)
+        else
         {
-            _activeSelectableObject.Deselect();
+            if (previousSelectableObject)
+                previousSelectableObject.Deselect();
+            if (_activeSelectableObject && _activeSelectableObject != previousSelectableObject)
+                _activeSelectableObject.Deselect();
         }
 
         if (selectionFrame != null)
