@@ -139,11 +139,17 @@ public class SplashScreenMenu : MonoBehaviour
         // The screen stays hidden while preparing so the previous clip's last frame in the render
         // texture is not shown.
         videoScreen.enabled = false;
+        bool prepareFailed = false;
+        VideoPlayer.ErrorEventHandler onError = (source, message) => prepareFailed = true;
+        videoPlayer.errorReceived += onError;
         videoPlayer.Prepare();
-        while (!videoPlayer.isPrepared)
+        while (!videoPlayer.isPrepared && !prepareFailed)
         {
             yield return new WaitForSeconds(0.1f);
         }
+        videoPlayer.errorReceived -= onError;
+        if (prepareFailed)
+            yield break;
 
         videoPlayer.Play();
 
@@ -202,6 +208,8 @@ public class SplashScreenMenu : MonoBehaviour
             for (var index = 0; index < loadRequests.Count; index++)
             {
                 var textureReq = loadRequests[index];
+                if (!string.IsNullOrEmpty(textureReq.error))
+                    continue;
                 var texture = DownloadHandlerTexture.GetContent(textureReq);
                 var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                 // The sprite is named by the file entry, and that name is its sort key in the

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Video: a VideoPlayer that plays nothing. Prepare readies it at once,
-// and a clip lasts no time, so it is no longer playing as soon as Play is called.
+// Stand-in for UnityEngine.Video: a VideoPlayer that plays nothing. Prepare readies it at once, or
+// reports an error for a clip path that cannot be read, and a clip lasts no time, so it is no
+// longer playing as soon as Play is called.
 namespace UnityEngine.Video
 {
     public enum VideoSource
@@ -9,6 +10,10 @@ namespace UnityEngine.Video
 
     public class VideoPlayer : Behaviour
     {
+        public delegate void ErrorEventHandler(VideoPlayer source, string message);
+
+        public event ErrorEventHandler errorReceived;
+
         public VideoSource source { get; set; }
         public string url { get; set; } = "";
         public RenderTexture targetTexture { get; set; }
@@ -22,6 +27,21 @@ namespace UnityEngine.Video
         public void Prepare()
         {
             isPrepared = true;
+            if (source == VideoSource.Url && System.IO.Path.IsPathRooted(url))
+            {
+                try
+                {
+                    System.IO.File.OpenRead(url).Dispose();
+                }
+                catch (System.Exception)
+                {
+                    isPrepared = false;
+                    if (errorReceived != null)
+                    {
+                        errorReceived(this, "Cannot read file.");
+                    }
+                }
+            }
         }
 
         public void Play()
