@@ -180,7 +180,7 @@ public class Stocker : MonoBehaviour
             _counterShowsImages = _counter.IfShowsImages();
             // When the counter draws its value as images, the stocker's own sprite stays off.
             // RefreshDisplay keeps it off as well.
-            if (_counterShowsImages) _spriteRenderer.enabled = false;
+            if (_counterShowsImages && _spriteRenderer != null) _spriteRenderer.enabled = false;
             _counter.Init();
         }
         // The display starts at the real count, so the first refresh does not step up from an old
