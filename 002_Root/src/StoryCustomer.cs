@@ -173,6 +173,7 @@ public class StoryCustomer : Customer
 
         if (bubble != null) bubble.HideBubble();
 
+        if (lastActionCoroutine != null) StopCoroutine(lastActionCoroutine);
         StopCoroutine(orderTarget.Think());
         StopCoroutine(orderTarget.Order());
 
