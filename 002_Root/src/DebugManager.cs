@@ -291,7 +291,13 @@ public class DebugManager : MonoBehaviour
     public void SkipToEnd(Timeline timeline)
     {
         while (!timeline.Finished)
+        {
+            int index = timeline.CurrentEventIndex;
+            int block = timeline.CurrentBlockIndex;
             timeline.Skip();
+            if (!timeline.Finished && index == timeline.CurrentEventIndex && block == timeline.CurrentBlockIndex)
+                break;
+        }
     }
 
     public void Rewind(int steps, Timeline timeline)

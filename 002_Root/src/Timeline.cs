@@ -413,8 +413,8 @@ public class Timeline : MonoBehaviour
     }
 
     /// <summary>
-    /// A block that is not in the list gives 0, the same as the first block. This happens when
-    /// TutorialSkip set a null block, and it makes GetOffsetBlock step from block 0.
+    /// A block that is not in the list gives 0, the same as the first block, and it makes
+    /// GetOffsetBlock step from block 0.
     /// </summary>
     private int GetBlockIndex(Block block)
     {
@@ -571,11 +571,17 @@ public class Timeline : MonoBehaviour
     {
         // When no breaks remain, skipping runs up to the end of the sheet.
         int currentBreak = _breaks.Count > 0 ? _breaks[0] : _sheetSize;
-        // Relies on Skip moving the event index forward or setting the finished flag, or the loop
-        // never ends. With ignoreBrakes set, it runs until the timeline finishes.
+        // Stops once Skip neither moves the event index or the block forward nor sets the finished
+        // flag. With ignoreBrakes set, it otherwise runs until the timeline finishes.
         while (!_finished && (ignoreBrakes ||  _currentEventIndex <= currentBreak))
         {
+            int indexBeforeSkip = _currentEventIndex;
+            Block blockBeforeSkip = _currentBlock;
             Skip();
+            if (!_finished && _currentEventIndex == indexBeforeSkip && _currentBlock == blockBeforeSkip)
+            {
+                break;
+            }
         }
 
         if (_finished)
@@ -626,8 +632,9 @@ public class Timeline : MonoBehaviour
             case "SPAWN":
                 {
                     string place = "";
-                    // One SPAWN component is added per actor, but only the last one is returned
-                    // and put in a block. When there are fewer places than actors, the previous
+                    // One SPAWN component is added per actor. All but the last are put in the block
+                    // here with the row delay on the first only, and the last one is returned. When
+                    // there are fewer places than actors, the previous
                     // place is reused; the first actor with no place at all gets an empty place.
                     for (int i = 0; i < row.actors.Length; i++)
                     {
@@ -661,6 +668,16 @@ public class Timeline : MonoBehaviour
                         else
                         {
                             spawn.Init(row.actors[i], loc);
+                        }
+
+                        if (i < row.actors.Length - 1)
+                        {
+                            spawn.delay = row.delay;
+                            spawn.sourceRow = index;
+                            AddEventToBlock(spawn, eventType);
+                            AddEventIndexToBlock(index);
+                            eventType = BlockType.CurrentBlock;
+                            row.delay = 0;
                         }
 
                         te = spawn;
@@ -1367,9 +1384,9 @@ public class Timeline : MonoBehaviour
             {           
                 _tutorialIndex = index;
                 int intStepsToTheEnd = 0;
-                // Reads the first arg of the unmodified sheet. A TUTORIAL row with no args throws
-                // here, while CreateEvent tolerates a missing arg.
-                int.TryParse(row.args.ToArray()[0], out intStepsToTheEnd);
+                // Reads the first arg of the unmodified sheet. A TUTORIAL row with no args gives 0,
+                // as in CreateEvent.
+                int.TryParse(row.args.Count > 0 ? row.args.Peek() : "", out intStepsToTheEnd);
                 _tutorialEndIndex = index + intStepsToTheEnd - 1;
             }
 
@@ -1482,9 +1499,21 @@ public class Timeline : MonoBehaviour
     public void TutorialSkip(int count)
     {
         // Jumps the index forward by the given count. If the landing row is in no block, the
-        // current block becomes null.
+        // next block is used, or the last block past the end of the sheet.
         _currentEventIndex += count;
-        _currentBlock = GetBlockByEventIndex(_currentEventIndex);
+        Block landing = GetBlockByEventIndex(_currentEventIndex);
+        if (landing == null)
+        {
+            landing = _blocks.Find(b => b.eventIndices.Exists(i => i >= _currentEventIndex));
+            if (landing == null && _blocks.Count > 0)
+            {
+                landing = _blocks[_blocks.Count - 1];
+            }
+        }
+        if (landing != null)
+        {
+            _currentBlock = landing;
+        }
         M.EM.OnTutorialFinished(true);
     }
     #endregion
