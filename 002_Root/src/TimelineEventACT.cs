@@ -119,13 +119,20 @@ public class TimelineEventACT : TimelineEvent
     }
 
     /// <summary>
-    /// Reads spawnedActors without a key check, so an actor that was never spawned throws here,
-    /// where Play only logs.
+    /// Checks spawnedActors for the key, so an actor that was never spawned is logged here, as in
+    /// Play.
     /// </summary>
     public override void Skip()
     {
         started = true;
-        _actorGameObject = M.LM.spawnedActors[_actorName];
+        if (M.LM.spawnedActors.ContainsKey(_actorName))
+        {
+            _actorGameObject = M.LM.spawnedActors[_actorName];
+        }
+        else
+        {
+            M.DM.LogTimelineError("Actor not spawned", _actorName);
+        }
         if (_actorGameObject == null)
         {
             M.DM.LogTimelineError("Actor is not in the scene", _actorName);
@@ -297,7 +304,7 @@ public class TimelineEventACT : TimelineEvent
             // Vector3 comparison is used here.
             if (_currentTargetPosition == actorGameObject.transform.position)
             {
-                callback();
+                Move(actorGameObject, places, callback);
                 return;
             }
 
