@@ -34,8 +34,11 @@ public class TimelineEventCLICKABLEACTOR : TimelineEvent
     {
         base.Play();
 
-        // Throws if the actor was missing at Init. Every Play adds another ClickableActor.
-        _actor.gameObject.AddComponent<ClickableActor>().Init(_target, _ignoreClicksBetweenStops);
+        // Adds nothing if the actor was missing at Init. Every Play adds another ClickableActor.
+        if (_actor != null)
+        {
+            _actor.gameObject.AddComponent<ClickableActor>().Init(_target, _ignoreClicksBetweenStops);
+        }
 
         Finish();
     }
