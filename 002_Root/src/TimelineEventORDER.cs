@@ -200,6 +200,7 @@ public class TimelineEventORDER : TimelineEvent
 
         Queue<string>[] orders = GetOrderSequence();
 
+        placeParams = C.GetTimelineParams(_placeArray[0], "place");
         string placeName = placeParams["place"];
 
         // The very first order of the level gets its own thinking time.
