@@ -34,7 +34,7 @@ public class TimelineEventTELEPORT : TimelineEvent
     /// </summary>
     public override void Skip()
     {
-        if (M.LM.spawnedActors.ContainsKey(_actor))
+        if (_actor != null && M.LM.spawnedActors.ContainsKey(_actor))
         {
             _actorGameObject = M.LM.spawnedActors[_actor];
         }
@@ -42,7 +42,8 @@ public class TimelineEventTELEPORT : TimelineEvent
         if (_actorGameObject == null)
         {
             M.DM.LogTimelineError("Actor is not in the scene", _actor);
-            // Returns without base.Skip, so the event never finishes when the actor is missing.
+            // Finishes the event even when the actor is missing.
+            base.Skip();
             return;
         }
         else
@@ -51,6 +52,7 @@ public class TimelineEventTELEPORT : TimelineEvent
             {
                 M.DM.LogTimelineError("Actor hasn't actor component", _actor);
                 _actorGameObject = null;
+                base.Skip();
                 return;
             }
         }
