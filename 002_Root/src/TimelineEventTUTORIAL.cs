@@ -55,10 +55,10 @@ public class TimelineEventTUTORIAL : TimelineEvent
             return;
         }
 
-        // An empty text uses the generic question key; note _text is already translated, so it is
-        // looked up a second time here.
-        string textToShow = _text == "" ? "tutorial_if_show_question" : _text;
-        _bubble = M.UI.bubbleCanvas.ShowTutorialQuestion(M.LANG[textToShow],
+        // An empty text uses the generic question key; note _text is already translated, so only
+        // the generic key is looked up here.
+        string textToShow = _text == "" ? M.LANG["tutorial_if_show_question"] : _text;
+        _bubble = M.UI.bubbleCanvas.ShowTutorialQuestion(textToShow,
             delegate {
                 Finish(true);
             },
