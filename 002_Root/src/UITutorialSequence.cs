@@ -50,9 +50,9 @@ public class UITutorialEvent
         _closeAction = () => { sequence.CloseCurrentEvent(); };
         if (closeClickCallback != null)
         {
-            // This passes a new lambda rather than _closeAction, so the RemoveAction in Close
-            // receives a different delegate instance.
-            closeClickCallback.AddAction(InputManager.ActionButtonEventType.ButtonUp, () => { sequence.CloseCurrentEvent(); });
+            // This passes _closeAction.Invoke, so the RemoveAction in Close receives an equal
+            // delegate.
+            closeClickCallback.AddAction(InputManager.ActionButtonEventType.ButtonUp, _closeAction.Invoke);
             _closeClickCallbackOriginalPosition = closeClickCallback.transform.position;
             // Moves the callback object 0.1 in front of the blocker on Z so its clicks are not
             // caught by the blocker. The original position is restored in Close.
@@ -97,7 +97,10 @@ public class UITutorialEvent
         M.UI.buttonBlocker.Hide();
         if (closeClickCallback != null)
         {
-            closeClickCallback.RemoveAction(InputManager.ActionButtonEventType.ButtonUp, () => { sequence.CloseCurrentEvent(); });
+            if (_closeAction != null)
+            {
+                closeClickCallback.RemoveAction(InputManager.ActionButtonEventType.ButtonUp, _closeAction.Invoke);
+            }
             closeClickCallback.transform.position = new Vector3(_closeClickCallbackOriginalPosition.x, _closeClickCallbackOriginalPosition.y, _closeClickCallbackOriginalPosition.z);
         }
         else if (closeButton != null)
@@ -666,6 +669,9 @@ public class UITutorialSequence : MonoBehaviour
     private void Finish()
     {
         _open = false;
+        _seen = true;
+        currentEvent = null;
+        UnsubscribeFromEvents();
         M.PP.SetSeenUITutorial(GetSequeneID());
         M.EM.OnUITutorialSequenceFinished(GetSequeneID());
     }
