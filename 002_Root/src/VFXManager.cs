@@ -1,8 +1,11 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class VFXManager : MonoBehaviour
 {
+    private Dictionary<GameObject, Vector3> baseScales = new Dictionary<GameObject, Vector3>();
+
     #region Special namings
     public void Init()
     {
@@ -45,7 +48,13 @@ public class VFXManager : MonoBehaviour
         iTween.StopByName(go, C.ConcatStrings(go.name, "pulseTween"));
         // The scale is reset and one frame is waited so the stopped punch cannot leave the object
         // shrunk before the new tween reads its starting scale.
-        go.transform.localScale = Vector3.one;
+        Vector3 baseScale;
+        if (!baseScales.TryGetValue(go, out baseScale))
+        {
+            baseScale = go.transform.localScale;
+            baseScales[go] = baseScale;
+        }
+        go.transform.localScale = baseScale;
         yield return null;
 
 
