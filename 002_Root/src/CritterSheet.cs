@@ -43,9 +43,8 @@ public class CritterSheet : SheetTarget
         if (_objectIx < 0 || _macrosIx < 0)
             return;
 
-        // The guard uses > rather than >=, so an index equal to the row length still gets through.
-        // ValueOrNull covers that case for the level column, but not the direct #object access.
-        if (_objectIx > row.Count || _macrosIx > row.Count)
+        // ValueOrNull covers a row too short for the level column, but not the direct #object access.
+        if (_objectIx >= row.Count || _macrosIx > row.Count)
             return;
 
         string str = SheetReader.ValueOrNull(row, _macrosIx).ToString().Trim(); //macros column may not exist!

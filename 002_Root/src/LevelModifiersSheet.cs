@@ -41,7 +41,7 @@ public class LevelModifiersSheet : SheetTarget
         if (_modifierIx < 0 || _macrosIx < 0)
             return;
 
-        if (_modifierIx > row.Count)
+        if (_modifierIx >= row.Count)
             return;
 
         string str = SheetReader.ValueOrNull(row, _macrosIx).ToString().Trim(); //macros column may not exist!

@@ -59,7 +59,7 @@ public class OrderTargetsSheet : SheetTarget
             return;
         }
 
-        if (_objectIx > row.Count)
+        if (_objectIx >= row.Count)
         {
             return;
         }
