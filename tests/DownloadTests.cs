@@ -87,6 +87,64 @@ public class DownloadTests
     }
 
     /// <summary>
+    /// A content list that ends in a newline is downloaded and stamped; a player's abort while a
+    /// bundle is under way saves nothing and shows no error.
+    /// </summary>
+    [Fact]
+    public void ListEndingInANewlineIsStampedAndAnAbortSavesNothing()
+    {
+        string stamp = Path.Combine(Application.persistentDataPath, "AssetsVersion", "full.txt");
+        string bundles = Path.Combine(Application.persistentDataPath, "WindowsAssetBundles");
+        using (BundleHost host = new BundleHost())
+        {
+            foreach (string served in new[] { "2", "3" })
+            {
+                string folder = Path.Combine(host.Folder, served, "full", "WindowsAssetBundles");
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "content.txt"), "ab_test\n");
+                File.WriteAllBytes(Path.Combine(folder, "ab_test"), new byte[40000]);
+                File.WriteAllText(Path.Combine(folder, "ab_test.manifest"), "ManifestFileVersion: 0\n");
+            }
+            MainConfig config = M.CFG.mainConfig;
+            object hostUrl = BootedGame.SetField(config, "_externalBundleHostURL", host.Url);
+            object version = BootedGame.SetField(config, "_versionNumberString", "2");
+            object required = BootedGame.SetField(config, "_requireFullDownload", true);
+            object size = BootedGame.SetField(config, "_fullDownloadByteSize", 40030UL);
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(stamp));
+                File.WriteAllText(stamp, "1");
+                Restart();
+                Host.Execute("click UIManager/confirmationPopup/confirmButton");
+                DownloadManagerPopup popup = M.UI.downloadPopup;
+                Assert.True(RunUntil(() => !Shown(popup)));
+                Assert.Equal("2", File.ReadAllLines(stamp)[0]);
+
+                Directory.Delete(bundles, true);
+                BootedGame.SetField(config, "_versionNumberString", "3");
+                Restart();
+                Host.Execute("click UIManager/confirmationPopup/confirmButton");
+                Assert.True(RunUntil(() => popup.progressText.text != "0%"));
+                M.DWM.RequestDownloadAbort();
+                Assert.True(RunUntil(() => !Shown(popup)));
+                Assert.False(Shown(M.UI.confirmationPopup));
+                Assert.False(File.Exists(Path.Combine(bundles, "ab_test")));
+                Assert.Equal("2", File.ReadAllLines(stamp)[0]);
+            }
+            finally
+            {
+                BootedGame.SetField(config, "_externalBundleHostURL", hostUrl);
+                BootedGame.SetField(config, "_versionNumberString", version);
+                BootedGame.SetField(config, "_requireFullDownload", required);
+                BootedGame.SetField(config, "_fullDownloadByteSize", size);
+                File.Delete(stamp);
+                if (Directory.Exists(bundles)) Directory.Delete(bundles, true);
+                Restart();
+            }
+        }
+    }
+
+    /// <summary>
     /// Open and not closing: a popup leaves the open popups as it starts to close, before its out
     /// animation ends.
     /// </summary>

@@ -47,6 +47,35 @@ public class LevelRuleTests
     }
 
     [Fact]
+    public void RenewedOrderServedWholeEarnsTheFullOrderBonus()
+    {
+        using (LevelScene level = new LevelScene())
+        {
+            Item coffee = level.Add<Item>("coffee");
+            Item cake = level.Add<Item>("cake");
+            Operative chef = level.PlayGameplay();
+            // A coffee, then (the ORDER row's next order) a coffee and a cake.
+            Customer customer = level.Customer("coffee");
+            customer.orderTarget = level.Add<OrderTarget>("Table1");
+            customer.orderEvent = level.Add<TimelineEventORDER>("order");
+            BootedGame.SetField(customer.orderEvent, "_order", new Queue<string>("coffee & coffee cake".Split(' ')));
+            chef.AddInventoryItem(coffee);
+            customer.order.Serve(chef);
+            customer.order.Renew();
+            List<GameplayManager.BonusType> bonuses = new List<GameplayManager.BonusType>();
+            Action<GameplayManager.BonusType, int> onBonus = (bonus, size) => bonuses.Add(bonus);
+            M.EM.BonusEarned += onBonus;
+
+            chef.AddInventoryItem(coffee);
+            chef.AddInventoryItem(cake);
+            customer.order.Serve(chef);
+
+            M.EM.BonusEarned -= onBonus;
+            Assert.Contains(GameplayManager.BonusType.FullOrder, bonuses);
+        }
+    }
+
+    [Fact]
     public void LevelEndSavesTheBestScoreStarsAndCoinsAndUnlocksTheNextLevel()
     {
         using (LevelScene level = new LevelScene())

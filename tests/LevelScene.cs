@@ -14,6 +14,7 @@ internal sealed class LevelScene : IDisposable
     private readonly GameObject _oldFlying;
     private readonly GameObject _oldStar;
     private readonly List<Component> _icons = new List<Component>();
+    private UnityEngine.UI.Button[] _closeButtons;
     private readonly Dictionary<string, object> _balance = new Dictionary<string, object>();
 
     public readonly GameObject root;
@@ -87,6 +88,19 @@ internal sealed class LevelScene : IDisposable
     }
 
     /// <summary>
+    /// The first scene's 500x500 story popup, which popup minigames share, with a close button and
+    /// not pausing the game (a minigame on it waits on game time); both go with the level.
+    /// </summary>
+    public StoryPopup StoryPopup()
+    {
+        StoryPopup popup = M.UI.storyPopup500x500;
+        _closeButtons = popup.closeButton;
+        popup.closeButton = new[] { Add(null, "closeButton", typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>() };
+        popup.pauseGame = false;
+        return popup;
+    }
+
+    /// <summary>
     /// A customer as an ORDER event brings one in, with an order of those items for each list.
     /// </summary>
     public Customer Customer(params string[] orders)
@@ -129,6 +143,11 @@ internal sealed class LevelScene : IDisposable
     {
         UnityEngine.Object.Destroy(root);
         _icons.ForEach(icon => UnityEngine.Object.Destroy(icon));
+        if (_closeButtons != null)
+        {
+            M.UI.storyPopup500x500.closeButton = _closeButtons;
+            M.UI.storyPopup500x500.pauseGame = true;
+        }
         BootedGame.ToMainMenu();
         M.GM.currentSideObjective = null;
         foreach (KeyValuePair<string, object> value in _balance)

@@ -56,6 +56,23 @@ public class ProfileTests
         }
     }
 
+    /// <summary>
+    /// A save from before level 1_2 was in the level sheet loads with 1_2, locked.
+    /// </summary>
+    [Fact]
+    public void OlderSaveLoadsTheLevelsAddedSince()
+    {
+        BootedGame.ToMainMenu();
+        PlayerProfile.Slot older = new PlayerProfile.Slot("Old");
+        older.levels.Remove("1_2");
+        PlayerProfile.Slot loaded = new PlayerProfile.Slot(null);
+
+        loaded.Decode(older.Encode());
+
+        Assert.True(loaded.levels["1_1"].unlocked);
+        Assert.False(loaded.levels["1_2"].unlocked);
+    }
+
     [Theory]
     [InlineData("Al", "Al", false)]
     [InlineData("A b", "A b", false)]

@@ -28,6 +28,18 @@ public class SheetTests
     }
 
     [Fact]
+    public void LevelSheetWithoutTypeColumnReadsItsLevelsAsTM()
+    {
+        LevelSheet sheet = new LevelSheet(@"{""values"":[
+            [""#level"",""#locations"",""#chapter"",""#enviroBefore"",""#enviroAfter"",""#storyDocument"",""#gameplayDocument"",""#actors"",""#themes"",
+             ""#S1E"",""#S2E"",""#S3E"",""#S1M"",""#S2M"",""#S3M"",""#S1H"",""#S2H"",""#S3H""],
+            [""1_1"",""01_village"",""chapter_1"",""a"",""b"",""s"",""g"","""","""",""1"",""2"",""3"",""4"",""5"",""6"",""7"",""8"",""9""]
+        ]}", "Levels");
+
+        Assert.Equal("TM", sheet.rows["1_1"].type);
+    }
+
+    [Fact]
     public void SheetMapsIdsToValuesLaterRowsWinAndShortRowsGetNoValue()
     {
         Sheet sheet = new Sheet(@"{""values"":[[""#id"",""#value""],[""a"",""first""],[""a"",""second""],[""b""]]}", "en");
@@ -52,5 +64,21 @@ public class SheetTests
         Assert.Equal("Coffee", sheet.GetRandom("Coffee"));
         Assert.Equal(new[] { "Cake" }, sheet.Disabled);
         Assert.Equal(new[] { "Pie" }, sheet.NewItems);
+    }
+
+    [Fact]
+    public void OrderTargetsSheetSkipsABlankRow()
+    {
+        OrderTargetsSheet sheet = new OrderTargetsSheet(@"{""values"":[[""#object"",""#1_1""],[],[""Table1"",""""]]}", "1_1");
+
+        Assert.Equal(new[] { "Table1" }, sheet.Disabled);
+    }
+
+    [Fact]
+    public void ChanceSheetSkipsAWeightWithoutAGroupName()
+    {
+        ChanceSheet sheet = new ChanceSheet(@"{""values"":[[""#object"",""#1_1""],[""Tea"",""50% drinks""]]}", "1_1", "Orders");
+
+        Assert.Equal("Tea", sheet.GetRandom("drinks"));
     }
 }

@@ -107,6 +107,27 @@ public class StartTests
     }
 
     /// <summary>
+    /// A splash image and a splash clip that cannot be read (links to files that are gone) are
+    /// skipped.
+    /// </summary>
+    [Fact]
+    public void UnreadableSplashFilesAreSkipped()
+    {
+        string sheets = UnityEngine.Application.streamingAssetsPath;
+        string assets = BootedGame.NewFolder();
+        foreach (string file in Directory.GetFiles(sheets, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(assets, Path.GetRelativePath(sheets, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        File.CreateSymbolicLink(Path.Combine(assets, "SplashScreens", "gone.png"), Path.Combine(assets, "none"));
+        File.CreateSymbolicLink(Path.Combine(assets, "SplashScreens", "gone.mp4"), Path.Combine(assets, "none"));
+
+        Assert.Contains("ContentLoaded MainMenu", RunStartWith(new[] { "GAME_STREAMING_ASSETS_PATH=" + assets }, BootedGame.NewFolder()));
+    }
+
+    /// <summary>
     /// The start with these settings, NAME=value, for its run only.
     /// </summary>
     private static string RunStartWith(string[] settings, string persistentFolder, params string[] lines)
