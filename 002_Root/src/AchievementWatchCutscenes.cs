@@ -23,9 +23,9 @@ public class AchievementWatchCutscenes : Achievement {
     {
         bool considered = false;
 
-        foreach (string typeAux in levelTypes)
+        foreach (string consideredType in levelTypes)
         {
-            if (levelType == typeAux)
+            if (levelType == consideredType)
             {
                 considered = true;
                 break;

@@ -6,7 +6,7 @@ using System.IO;
 
 public class CustomWWW
 {
-    private WWW url;
+    private WWW request;
     private string _data = "";
 
     public CustomWWW Load(string path, bool online = true)
@@ -14,24 +14,24 @@ public class CustomWWW
         //Different treatment for local files on different platforms
         if (online)
         {
-            url = new WWW(path);
+            request = new WWW(path);
         }
         else if (Application.platform == RuntimePlatform.Android)
         {
-            url = new WWW(path);
+            request = new WWW(path);
             // Busy-waits on the main thread until the Android load finishes. Load therefore
             // returns only after the data is ready.
-            while (!url.isDone) { }
+            while (!request.isDone) { }
         }
         else if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            // On iOS the file is read synchronously. url stays null, so isDone and GetProgress
+            // On iOS the file is read synchronously. request stays null, so isDone and GetProgress
             // report completion and getData returns the text.
             _data = File.ReadAllText(path);
         }
         else
         {
-            url = new WWW("file:///" + path);
+            request = new WWW("file:///" + path);
         }
 
         return this;
@@ -40,35 +40,35 @@ public class CustomWWW
 
     public bool isDone()
     {
-        if (url == null) return true;
-        return url.isDone;
+        if (request == null) return true;
+        return request.isDone;
     }
 
     public string getData()
     {
 
-        if (url == null)
+        if (request == null)
             return _data;
         else
-            return url.text;
+            return request.text;
 
     }
 
     public float GetProgress()
     {
-        if (url == null)
+        if (request == null)
         {
             return 1.0f;
         }
 
-        return url.progress;
+        return request.progress;
     }
 
     public void Dispose()
     {
-        if (url != null)
+        if (request != null)
         {
-            url.Dispose();
+            request.Dispose();
         }
     }
 }

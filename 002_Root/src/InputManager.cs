@@ -590,7 +590,7 @@ public class InputManager : MonoBehaviour {
 			if (controlAllowed && operativeTarget != null) {
 				// The operative is chosen by the target's role, with the main operative used when
 				// that slot is empty.
-				Operative ow = M.LM.operatives[(int)operativeTarget.OperativeRole];
+				Operative operative = M.LM.operatives[(int)operativeTarget.OperativeRole];
 				ItemCooker itemCooker = operativeTarget.GetComponent<ItemCooker>();
 
 				if (itemCooker != null) {
@@ -603,12 +603,12 @@ public class InputManager : MonoBehaviour {
 					}
 				}
 
-				if (ow == null) {
-					ow = M.LM.GetMainOperative();
+				if (operative == null) {
+					operative = M.LM.GetMainOperative();
 				}
 
-				if (ow != null) {
-					ow.AddTarget(operativeTarget, false, false, false);
+				if (operative != null) {
+					operative.AddTarget(operativeTarget, false, false, false);
 				}
 			} else if (controlAllowed && critter != null) {
 				M.GM.OnCritterClicked();

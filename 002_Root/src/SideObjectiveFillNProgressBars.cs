@@ -23,12 +23,12 @@ public class SideObjectiveFillNProgressBars : SideObjective
     public override void Init()
     {
         base.Init();
-        ProgressPoint[] fabs = M.LM.progressPoints;
-        for (int i = 0; i < fabs.Length; i++)
+        ProgressPoint[] levelProgressPoints = M.LM.progressPoints;
+        for (int i = 0; i < levelProgressPoints.Length; i++)
         {
-            if (progressBarNames.Contains(fabs[i].name))
+            if (progressBarNames.Contains(levelProgressPoints[i].name))
             {
-                _progressPoints.Add(fabs[i]);
+                _progressPoints.Add(levelProgressPoints[i]);
             }
         }
 

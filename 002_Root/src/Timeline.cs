@@ -809,13 +809,13 @@ public class Timeline : MonoBehaviour
             case "TOGGLE":
                 {
                     Queue<string> arguments = new Queue<string>(row.args);
-                    TimelineEventTOGGLE ttTime = gameObject.AddComponent<TimelineEventTOGGLE>();
+                    TimelineEventTOGGLE ttToggle = gameObject.AddComponent<TimelineEventTOGGLE>();
                     if (row.actors.Length < 1)
                     {
                         M.DM.LogTimelineError("TOGGLE event has to have actor", "");
                     }
-                    ttTime.Init(row.actors[0], arguments);
-                    te = ttTime;
+                    ttToggle.Init(row.actors[0], arguments);
+                    te = ttToggle;
                 }
                 break;
 			
@@ -837,9 +837,9 @@ public class Timeline : MonoBehaviour
 
             case "INIT_PC":
                 {
-                    TimelineEventINITPC ttInOut = gameObject.AddComponent<TimelineEventINITPC>();
-                    ttInOut.Init(row.actors[0]);
-                    te = ttInOut;
+                    TimelineEventINITPC ttInitPC = gameObject.AddComponent<TimelineEventINITPC>();
+                    ttInitPC.Init(row.actors[0]);
+                    te = ttInitPC;
                 }
                 break;
 
@@ -997,7 +997,7 @@ public class Timeline : MonoBehaviour
             #region STOCKER
             case "STOCKER":
                 {
-                    TimelineEventSETUP stocker = gameObject.AddComponent<TimelineEventSETUP>();
+                    TimelineEventSETUP ttStocker = gameObject.AddComponent<TimelineEventSETUP>();
                     Stocker barItem = FindOfName<Stocker>(row.actors[0]);
                     // When no Stocker is found, the component is still returned, but it was never
                     // initialised.
@@ -1020,21 +1020,21 @@ public class Timeline : MonoBehaviour
 
                             if (symbol == '+')
                             {
-                                stocker.Init(() =>
+                                ttStocker.Init(() =>
                                 {
                                     barItem.SetCounter(barItem.Count + count);
                                 });
                             }
                             else if (symbol == '-')
                             {
-                                stocker.Init(() =>
+                                ttStocker.Init(() =>
                                 {
                                     barItem.SetCounter(barItem.Count - count);
                                 });
                             }
                             else
                             {
-                                stocker.Init(() =>
+                                ttStocker.Init(() =>
                                 {
                                     barItem.SetCounter(count);
                                 });
@@ -1046,7 +1046,7 @@ public class Timeline : MonoBehaviour
                             M.DM.LogTimelineError("STOCKER unsupported arg", arg);
                         }
                     }
-                    te = stocker;
+                    te = ttStocker;
                 }
                 break;
             #endregion
@@ -1054,7 +1054,7 @@ public class Timeline : MonoBehaviour
             #region TELEPORT
             case "TELEPORT":
                 {
-                    TimelineEventTELEPORT tpmore = gameObject.AddComponent<TimelineEventTELEPORT>();
+                    TimelineEventTELEPORT ttTeleport = gameObject.AddComponent<TimelineEventTELEPORT>();
                     string placename = "";
                     if (row.places.Length != 0)
                     {
@@ -1069,7 +1069,7 @@ public class Timeline : MonoBehaviour
                     // no StoryGrid.
                     if (target == null)
                     {
-                        var sg = Object.FindObjectOfType<StoryGrid>().transform;
+                        var storyGrid = Object.FindObjectOfType<StoryGrid>().transform;
                         if (!TimelineSheet.TryParseLocation(placename, out loc) && placename != "")
                         {
                             M.DM.LogTimelineError("TELEPORT bad unknown place", placename);
@@ -1077,10 +1077,10 @@ public class Timeline : MonoBehaviour
 
                         Vector3 pos = loc;
                         pos.z = 0;
-                        Vector3 vibt = sg.TransformPoint(pos);
-                        vibt.z += loc.z;
+                        Vector3 worldPosition = storyGrid.TransformPoint(pos);
+                        worldPosition.z += loc.z;
 
-                        loc = vibt;
+                        loc = worldPosition;
                     }
                     else if (target.seat != null)
                     {
@@ -1104,8 +1104,8 @@ public class Timeline : MonoBehaviour
                         operativeName = row.actors[0];
                     }
 
-                    tpmore.Init(operativeName, loc, type, target);
-                    te = tpmore;
+                    ttTeleport.Init(operativeName, loc, type, target);
+                    te = ttTeleport;
                 }
                 break;
             #endregion
@@ -1202,14 +1202,14 @@ public class Timeline : MonoBehaviour
                     {
                         M.DM.LogTimelineWarning("HIDE_DESCRIPTION is obsolete. Use OBJECTIVE instead","");
                     }
-                    TimelineEventOBJECTIVE show = gameObject.AddComponent<TimelineEventOBJECTIVE>();
+                    TimelineEventOBJECTIVE ttObjective = gameObject.AddComponent<TimelineEventOBJECTIVE>();
                     string color = "";
                     if (row.args.Count > 0)
                     {
                         color = row.args.Dequeue();
                     }
-                    show.Init(row.text, color);
-                    te = show;
+                    ttObjective.Init(row.text, color);
+                    te = ttObjective;
                     break;
                 #endregion
 
@@ -1256,14 +1256,14 @@ public class Timeline : MonoBehaviour
             #region THEME
             case "THEME":
                 {
-                    TimelineEventTHEME themeTime = gameObject.AddComponent<TimelineEventTHEME>();
+                    TimelineEventTHEME ttTheme = gameObject.AddComponent<TimelineEventTHEME>();
                     string themeToFind = "";
                     if (row.actors.Length >= 1)
                     {
                         themeToFind = row.actors[0];
                     }
-                    themeTime.Init(themeToFind, row.duration);
-                    te = themeTime;
+                    ttTheme.Init(themeToFind, row.duration);
+                    te = ttTheme;
                 }
                 break;
             #endregion

@@ -238,7 +238,7 @@ public class TimelineEventORDER : TimelineEvent
 
         for (int i = 0; i < orders.Length; i++)
         {
-            Queue<string> przelew = orders[i];
+            Queue<string> orderTokens = orders[i];
 
             if (i < _placeArray.Length)
             {
@@ -263,7 +263,7 @@ public class TimelineEventORDER : TimelineEvent
             o.customer = _customer;
             o.orderTargetCategory = placeName;
             o.bubbleType = bubbleType;
-            o.Populate(przelew);
+            o.Populate(orderTokens);
 
             // Only the first order becomes the active one; the rest wait in the orders list.
             if (_customer.order == null)
@@ -291,13 +291,13 @@ public class TimelineEventORDER : TimelineEvent
     /// </summary>
     private Queue<string>[] GetOrderSequence()
     {      
-        Queue<string> dokopiowanyOrder = GetOrderCopy();
+        Queue<string> orderCopy = GetOrderCopy();
         List<Queue<string>> queues = new List<Queue<string>>();
         Queue<string> q = new Queue<string>();
         queues.Add(q);
-        while (dokopiowanyOrder.Count > 0)
+        while (orderCopy.Count > 0)
         {
-            string item = dokopiowanyOrder.Dequeue();
+            string item = orderCopy.Dequeue();
             if (item == '&'.ToString())
             {
                 q = new Queue<string>();
