@@ -9,9 +9,9 @@ public class AchievementCrittersOnAllLevels : Achievement {
 
     private void OnLevelComplete(string levelID, bool firstComplete, bool[] diamondsArray)
     {
-        // Scores only when entry 3 of the level result flags is set; the array must hold at least
-        // four entries.
-        if (diamondsArray[3])
+        // Scores only when the level's critter diamond is set; the array must hold at least four
+        // entries.
+        if (diamondsArray[GameplayManager.CRITTER_DIAMOND_INDEX])
             Score();
     }
 

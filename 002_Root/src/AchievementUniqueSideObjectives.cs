@@ -9,9 +9,9 @@ public class AchievementUniqueSideObjectives : Achievement {
 
     void OnLevelComplete(string levelID, bool firstComplete, bool[] diamondsArray)
     {
-        // Scores when entry 4 of the level result flags is set; the array must hold at least five
+        // Scores when the level's side objective diamond is set; the array must hold at least five
         // entries.
-        if (diamondsArray[4])
+        if (diamondsArray[GameplayManager.SIDE_OBJECTIVE_DIAMOND_INDEX])
             Score();
     }
 

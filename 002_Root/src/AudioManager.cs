@@ -399,7 +399,7 @@ public class AudioManager : MonoBehaviour
 			
 			// Per-actor sources read the stored setting directly, defaulting to 0.5, instead of
 			// using _soundVolume.
-			aSource.volume = PlayerPrefs.GetFloat("SOUND_VOLUME_KEY", 0.5f);
+			aSource.volume = PlayerPrefs.GetFloat("SOUND_VOLUME_KEY", C.DEFAULT_SOUND_VOLUME);
 			aSource.PlayOneShot(clip);
 		}
 	}

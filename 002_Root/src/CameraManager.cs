@@ -204,8 +204,8 @@ public class CameraManager : MonoBehaviour
         // cutscenes are active.
         if (!Application.isEditor && !Screen.fullScreen)
         {
-            var maxAspect = (float) CameraConfig.maxGameplayAspect.aspectX / CameraConfig.maxGameplayAspect.aspectY;
-            var minAspect = (float) CameraConfig.minGameplayAspect.aspectX / CameraConfig.minGameplayAspect.aspectY;
+            var maxAspect = CameraConfig.maxGameplayAspect.aspectX / CameraConfig.maxGameplayAspect.aspectY;
+            var minAspect = CameraConfig.minGameplayAspect.aspectX / CameraConfig.minGameplayAspect.aspectY;
 
             if (newAspect > maxAspect)
             {
@@ -450,7 +450,7 @@ public class CameraManager : MonoBehaviour
 
             for (int i = 0; i < aspectRatios.Count; i++)
             {
-                var aspectRatio = ((float) aspectRatios[i].aspectX) / aspectRatios[i].aspectY;
+                var aspectRatio = aspectRatios[i].aspectX / aspectRatios[i].aspectY;
                 if (_currentAspect > aspectRatio)
                 {
                     break;
@@ -479,7 +479,7 @@ public class CameraManager : MonoBehaviour
             positionShift.y = GetAspectSizeCompensationShift(M.UI.ReferenceWidth, true, minAspect.Value, out additionalHorizontalHudlSize);
         }
 
-        var higherAspect = ((float) lowerLimit.aspectX) / lowerLimit.aspectY;
+        var higherAspect = lowerLimit.aspectX / lowerLimit.aspectY;
         var lowerAspect  = upperLimit.aspectX / upperLimit.aspectY;
 
         float sizeInActualRange     = 0;

@@ -457,7 +457,7 @@ public class DownloadManager : MonoBehaviour
         // gives 0.5. A configured size of zero makes the fraction infinite or NaN.
         while (!_abortRequested && (!bundleWWW.isDone || !manifestWWW.isDone))
         {
-            _currentDownloadProgress = (float)(savedBytes + bundleWWW.downloadedBytes + manifestWWW.downloadedBytes) / (float)downloadSize;
+            _currentDownloadProgress = (float)(savedBytes + bundleWWW.downloadedBytes + manifestWWW.downloadedBytes) / downloadSize;
             M.UI.downloadPopup.SetProgress(_currentDownloadProgress, false);
             yield return downloadWaitForSeconds;
         }

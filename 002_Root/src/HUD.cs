@@ -193,15 +193,15 @@ public class HUD : MonoBehaviour
         // A star1 threshold of zero or less skips this branch and avoids dividing by it.
         if (targetScore < M.GM.star1Treshold)
         {
-            value = (float)targetScore / (float)M.GM.star1Treshold * star1Progress;
+            value = (float)targetScore / M.GM.star1Treshold * star1Progress;
         }
         else if (targetScore < M.GM.star2Treshold && M.GM.star2Treshold != M.GM.star1Treshold)
         {
-            value = star1Progress +  (float)(targetScore - M.GM.star1Treshold) / (float)(M.GM.star2Treshold - M.GM.star1Treshold) * (star2Progress - star1Progress);
+            value = star1Progress +  (float)(targetScore - M.GM.star1Treshold) / (M.GM.star2Treshold - M.GM.star1Treshold) * (star2Progress - star1Progress);
         }
         else if (M.GM.star3Treshold != M.GM.star2Treshold)
         {
-            value = star2Progress + (float)(targetScore - M.GM.star2Treshold) / (float)(M.GM.star3Treshold - M.GM.star2Treshold) * (star3Progress - star2Progress);
+            value = star2Progress + (float)(targetScore - M.GM.star2Treshold) / (M.GM.star3Treshold - M.GM.star2Treshold) * (star3Progress - star2Progress);
             value = Mathf.Clamp(value,0,1);
         }
 

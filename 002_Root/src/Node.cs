@@ -73,8 +73,7 @@ public class Node : MonoBehaviour
       Vector3 neighbourCenter = neighbour.transform.position;
       if(type == Type.Corridor)
       {
-         // The first test compares the raw index 0, which is Dir.N.
-         if((int)d == 0 || d == Dir.S)
+         if(d == Dir.N || d == Dir.S)
          {
             neighbour.transform.position = new Vector3(locCenter.x, neighbourCenter.y, neighbourCenter.z);
          }
@@ -83,7 +82,7 @@ public class Node : MonoBehaviour
             neighbour.transform.position = new Vector3(neighbourCenter.x, locCenter.y, locCenter.z);
          }
       }
-      if((int)d == (int)Dir.N && neighbourCenter.y < locCenter.y ||
+      if(d == Dir.N && neighbourCenter.y < locCenter.y ||
           d == Dir.E && neighbourCenter.x < locCenter.x ||
           d == Dir.S && neighbourCenter.y > locCenter.y ||
           d == Dir.W && neighbourCenter.x > locCenter.x)

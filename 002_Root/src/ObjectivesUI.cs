@@ -158,7 +158,7 @@ public class ObjectivesUI : MonoBehaviour, IPointerDownHandler
 			progressText.text = _objective.Count.ToString() + "/" + _objective.goal.ToString();
 			// Count and goal are cast to float so the division is not integer division. For
 			// example, 2/5 gives 0.4.
-			progressBar.fillAmount = (float)_objective.Count/(float)_objective.goal;
+			progressBar.fillAmount = (float)_objective.Count/_objective.goal;
 		}
 	}
 

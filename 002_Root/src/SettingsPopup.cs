@@ -157,8 +157,8 @@ public class SettingsPopup : Popup
 
         // Set last, after listeners are attached, so the stored volume is applied to the audio
         // manager right away. Both default to 0.5.
-        musicSlider.value = PlayerPrefs.GetFloat("MUSIC_VOLUME_KEY", 0.5f);
-        soundSlider.value = PlayerPrefs.GetFloat("SOUND_VOLUME_KEY", 0.5f);
+        musicSlider.value = PlayerPrefs.GetFloat("MUSIC_VOLUME_KEY", C.DEFAULT_MUSIC_VOLUME);
+        soundSlider.value = PlayerPrefs.GetFloat("SOUND_VOLUME_KEY", C.DEFAULT_SOUND_VOLUME);
     }
     public override void Open()
     {
