@@ -61,7 +61,7 @@ public class LocationPopup : Popup
 
     /// <summary>
     /// All Mystery location buttons in a group of a single location
-    /// In MVP2 there will always be up to 1 per location group
+    /// There is at most 1 per location group
     /// </summary>
     public LevelButton[] mysteryLocationButtons;
 
