@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Themes = MainManager.ContentType;
+using ContentType = MainManager.ContentType;
 
 public class ThemeConfig : MonoBehaviour
 {
@@ -35,22 +35,22 @@ public class ThemeConfig : MonoBehaviour
             _gameplayThemes[item.levelOrLocationID] = item.theme;
     }
 
-    public Theme GetTheme(Themes content)
+    public Theme GetTheme(ContentType content)
     {
         switch (content)
         {
-            case Themes.Collectibles:
+            case ContentType.Collectibles:
                 return ThemeOrDefault(collectibleTheme);
-            case Themes.StoryAchievements:
+            case ContentType.StoryAchievements:
                 // Story achievements share the collectible theme.
                 return ThemeOrDefault(collectibleTheme);
-            case Themes.MainMenu:
+            case ContentType.MainMenu:
                 return ThemeOrDefault(mainMenuTheme);
-            case Themes.MapMenu:
+            case ContentType.MapMenu:
                 return ThemeOrDefault(mapMenuTheme);
-            case Themes.SplashScreen:
+            case ContentType.SplashScreen:
                 return ThemeOrDefault(splashScreenTheme);
-            case Themes.Paywall:
+            case ContentType.Paywall:
                 return ThemeOrDefault(paywallTheme);
             default:
                 return defaultTheme;
