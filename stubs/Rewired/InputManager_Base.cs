@@ -1,5 +1,5 @@
 // Stand-in for Rewired's InputManager_Base, the base of the InputManager component that Rewired
-// ships as source (002_Root/src/Rewired/InputManager.cs): the platform fields it sets and the
+// ships as source (src/Rewired/InputManager.cs): the platform fields it sets and the
 // hooks it overrides. On Awake the manager detects the platform and takes its external tools,
 // as Rewired does when it starts.
 using Rewired.Platforms;

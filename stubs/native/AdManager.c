@@ -1,6 +1,6 @@
 /*
  * Stands in for the publisher SDK's native ad plugin (libplugin.so), which obrario.AdManager
- * (001_obrario/src/AdManager.cs) reads through [DllImport("plugin")] AdManager_Functions().
+ * (src/obrario/AdManager.cs) reads through [DllImport("plugin")] AdManager_Functions().
  * It answers as a machine with no ads ready: nothing is ever shown and no network is used.
  */
 #include <stdbool.h>

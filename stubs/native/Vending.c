@@ -1,6 +1,6 @@
 /*
  * Stands in for the publisher SDK's native vending library, which obrario.Vending
- * (002_Root/src/obrario/Vending.cs) reads through [DllImport("__Internal")] Vending_Functions();
+ * (src/obrario/Vending.cs) reads through [DllImport("__Internal")] Vending_Functions();
  * built as lib__Internal.so. It answers as an unpaid user: nothing is unlocked or subscribed,
  * the store has no products, purchases do not start and the paywall closes as cancelled.
  * Only a test's own call of NativeStub_SetFullGameUnlocked sets the full game unlocked.
