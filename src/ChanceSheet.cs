@@ -110,7 +110,8 @@ public class ChanceSheet : SheetTarget
             string macro = splitted[i];
             if (macro.Length < 1)
                 continue;
-            // A macro with no name after its number, such as "5%", yields a null key and is skipped.
+            // A macro with no name after its number, such as "5%", yields a null key and is
+            // skipped.
             KeyValuePair<string, float> perc = ParseMacro(macro);
             if (perc.Key == null)
                 continue;

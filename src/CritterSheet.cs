@@ -43,7 +43,8 @@ public class CritterSheet : SheetTarget
         if (_objectIx < 0 || _macrosIx < 0)
             return;
 
-        // ValueOrNull covers a row too short for the level column, but not the direct #object access.
+        // ValueOrNull covers a row too short for the level column; this guard covers the direct
+        // #object access.
         if (_objectIx >= row.Count || _macrosIx > row.Count)
             return;
 

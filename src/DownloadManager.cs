@@ -216,7 +216,8 @@ public class DownloadManager : MonoBehaviour
             for (int i = 0; i < lines.Length; i++)
             {
                 // Strips the trailing carriage return from CRLF files so each name matches the
-                // file on the server. Empty lines, such as the one after a trailing newline, are skipped.
+                // file on the server. Empty lines, such as the one after a trailing newline, are
+                // skipped.
                 if (lines[i].EndsWith("\r")) lines[i] = lines[i].Substring(0, lines[i].Length - 1);
                 if (lines[i].Trim().Length > 0) fileNamesToDownload.Add(lines[i]);
             }

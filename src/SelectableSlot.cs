@@ -215,8 +215,8 @@ public class SelectableSlot: MonoBehaviour
 
     /// <summary>
     /// The active object is re-evaluated on every Select call. The cached reference is what later
-    /// button events are sent to. When no object is active on select the frame is left untouched and the
-    /// previous cache is replaced with null.
+    /// button events are sent to. When no object is active on select the frame is left untouched
+    /// and the previous cache is replaced with null.
     /// </summary>
     public void Select(bool selectValue)
     {
