@@ -44,21 +44,20 @@ public class AchievementWatchCutscenes : Achievement {
     {
         int expectedValue = 0;
 
+        // When "CS" is listed, the slot's intro and outro add to the count once overall.
+        if (IsLevelConsidered("CS"))
+        {
+            if(M.PP.GetSelectedSlot().introIsWatched == 2)
+                expectedValue++;
+            if(M.PP.GetSelectedSlot().outroIsWatched == 2)
+                expectedValue++;
+        }
+
         foreach (string levelId in M.MM.LevelSheet.rows.Keys)
         {
             PlayerProfile.LevelData level = M.PP.GetLevelData(levelId);
             if (level != null && IsLevelConsidered(M.PP.GetLevelType(levelId)))
             {
-                // When "CS" is listed, the slot's intro and outro add to the count once for every
-                // considered level, not once overall.
-                if (IsLevelConsidered("CS"))
-                {
-                    if(M.PP.GetSelectedSlot().introIsWatched == 2)
-                        expectedValue++;
-                    if(M.PP.GetSelectedSlot().outroIsWatched == 2)
-                        expectedValue++;
-                }
-
                 // Only a watched value of 2 counts; other values add nothing.
                 if (level.introWatched == 2)
                     expectedValue++;

@@ -64,6 +64,34 @@ public class AchievementTests
         }
     }
 
+    [Fact]
+    public void CutscenesAchievementCountsTheSlotsIntroAndOutroOnce()
+    {
+        BootedGame.ToMainMenu();
+        AchievementWatchCutscenes cutscenes = Add<AchievementWatchCutscenes>(M.CFG.achievementConfig.gameObject, "every cutscene", 10);
+        cutscenes.levelTypes = new[] { "CS", "TM" };
+        Load();
+        PlayerProfile.Slot slot = M.PP.GetSelectedSlot();
+        int intro = slot.introIsWatched, outro = slot.outroIsWatched;
+        try
+        {
+            // The story's intro and outro, watched to the end.
+            slot.introIsWatched = 2;
+            slot.outroIsWatched = 2;
+
+            // What opening the achievements popup does first.
+            M.CFG.achievementConfig.FixAchievements();
+
+            Assert.Equal(2, M.PP.GetAchievements()[cutscenes.Type]);
+        }
+        finally
+        {
+            slot.introIsWatched = intro;
+            slot.outroIsWatched = outro;
+            Remove(cutscenes);
+        }
+    }
+
     /// <summary>
     /// An achievement on its config's object, as a scene holds it, with stages of those goals.
     /// </summary>
