@@ -465,16 +465,17 @@ public class Actor : MonoBehaviour
             var animationParams = C.GetTimelineParams(animationNames.Dequeue(), "animation");
 
             var animationName = animationParams["animation"];
-            if (animationParams.ContainsKey("skl"))
+            // Only the first entry sets the skeleton: a swap rebuilds the AnimationState, which
+            // would drop the clips already queued while their durations still count.
+            if (count == 0 && animationParams.ContainsKey("skl"))
             {
                 var flip = animationParams.ContainsKey("flp");
                 SetSkeleton(animationParams["skl"], flip);
             }
 
-            else
+            else if (count == 0)
             {
-                // Entries without "skl" reset to the Default skeleton rather than keeping the
-                // previous entry's skeleton.
+                // A first entry without "skl" resets to the Default skeleton.
                 SetSkeleton(SkeletonType.Default, false);
             }
 

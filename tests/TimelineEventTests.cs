@@ -284,6 +284,35 @@ public class TimelineEventTests
         }
     }
 
+    [Fact]
+    public void SequenceTurningTheActorPlaysEveryClipItTimes()
+    {
+        BootedGame.ToMainMenu();
+        Spine.Unity.SkeletonDataAsset front = new Spine.Unity.SkeletonDataAsset();
+        front.GetSkeletonData(true).Animations.Add(new Spine.Animation("ambient", 1f));
+        Spine.Unity.SkeletonDataAsset east = new Spine.Unity.SkeletonDataAsset();
+        east.GetSkeletonData(true).Animations.Add(new Spine.Animation("wave", 2f));
+        east.GetSkeletonData(true).Animations.Add(new Spine.Animation("ambient", 1f));
+        GameObject go = new GameObject("actorUnderTest", typeof(Spine.Unity.SkeletonAnimation), typeof(Actor));
+        Actor actor = go.GetComponent<Actor>();
+        BootedGame.SetField(actor, "defaultSkeleton", front);
+        BootedGame.SetField(actor, "skeletonE", east);
+        try
+        {
+            actor.Init();
+            // An ACT row's emotes: a wave turned east, then the ambient pose.
+            float duration;
+            actor.PlaySequence(new Queue<string>(new[] { "wave(skl=e)", "ambient" }), out duration, true);
+
+            Assert.Equal(3f, duration);
+            Assert.Equal("wave", go.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationState.GetCurrent(0).Animation.Name);
+        }
+        finally
+        {
+            Object.Destroy(go);
+        }
+    }
+
     /// <summary>
     /// A MINIGAME row's event for that minigame, as the timeline makes it.
     /// </summary>
