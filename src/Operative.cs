@@ -654,7 +654,12 @@ public class Operative : PathWalker
 		{
 			if (_schedule[i].operativeTarget == operativeTarget)
 			{
+				InventoryItem ghost = _schedule[i].ghostItem;
 				_schedule.RemoveAt(i);
+				// Its expected item is no longer on its way, unless the current or a queued event
+				// shares its ghost.
+				if ((_currentEvent == null || _currentEvent.ghostItem != ghost) && !_schedule.Any(e => e.ghostItem == ghost))
+					_inventoryGhosts.Remove(ghost);
 			}
 		}
 	}

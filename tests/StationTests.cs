@@ -70,6 +70,25 @@ public class StationTests
     }
 
     [Fact]
+    public void StationTakenOffTheScheduleNoLongerSendsItsItem()
+    {
+        using (LevelScene level = new LevelScene())
+        {
+            Item coffee = level.Add<Item>("coffee");
+            OperativeTarget counter = Station(level, "counter", null, Vector3.zero);
+            OperativeTarget kettle = Station(level, "kettle", coffee, Vector3.zero);
+            Operative chef = level.PlayGameplay();
+            M.IN.CallMouseEvent(counter.gameObject, InputManager.ActionButtonEventType.ButtonUp);
+            M.IN.CallMouseEvent(kettle.gameObject, InputManager.ActionButtonEventType.ButtonUp);
+
+            // What a cleaned station spawned from a key does to the operative's schedule.
+            chef.DeleteTargetFromSchedule(kettle);
+
+            Assert.False(chef.HasItemFromList(new List<Item> { coffee }));
+        }
+    }
+
+    [Fact]
     public void StationWithoutAutoBillMakesItsCustomerPay()
     {
         using (LevelScene level = new LevelScene())
