@@ -468,8 +468,9 @@ public class TimelineEventORDER : TimelineEvent
     {
         float satisfactionValue = M.BM.SatisfactionCash; // Default is CASH
 
-        // Anything occupiable counts as table satisfaction; everything else uses the cash value.
-        if (ot.GetComponent<OrderTargetOccupiable>() != null)
+        // Anything occupiable counts as table satisfaction; everything else, and no target at
+        // all, uses the cash value.
+        if (ot != null && ot.GetComponent<OrderTargetOccupiable>() != null)
         {
             satisfactionValue = M.BM.SatisfactionTable;
         }

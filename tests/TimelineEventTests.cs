@@ -260,6 +260,25 @@ public class TimelineEventTests
     /// reported once.
     /// </summary>
     [Fact]
+    public void OrderWithEveryTableLockedStillBringsItsCustomerIn()
+    {
+        using (LevelScene level = new LevelScene())
+        {
+            level.Add<Item>("coffee");
+            level.Add<OrderTargetTable>("Table1").locked = true;
+            level.Add<CustomerTarget>("spawn").gameObject.tag = "Spawn";
+            level.PlayGameplay();
+            M.LM.spawnedActors["woman"] = level.Add(null, "woman", typeof(Actor));
+            TimelineEventORDER order = M.LM.currentTimeline.gameObject.AddComponent<TimelineEventORDER>();
+            order.Init("woman", "TABLE", new List<string>(), new Queue<string>(new[] { "coffee" }), "");
+
+            order.Play();
+
+            Assert.True(order.finished);
+        }
+    }
+
+    [Fact]
     public void ActorReportsAClipStartOnce()
     {
         BootedGame.ToMainMenu();
