@@ -69,7 +69,7 @@ public class AchievementTests
     {
         BootedGame.ToMainMenu();
         AchievementWatchCutscenes cutscenes = Add<AchievementWatchCutscenes>(M.CFG.achievementConfig.gameObject, "every cutscene", 10);
-        cutscenes.levelTypes = new[] { "CS", "TM" };
+        cutscenes.levelTypes = new[] { "CS" };
         Load();
         PlayerProfile.Slot slot = M.PP.GetSelectedSlot();
         int intro = slot.introIsWatched, outro = slot.outroIsWatched;
