@@ -255,10 +255,6 @@ public class TimelineEventTests
         return timeline;
     }
 
-    /// <summary>
-    /// An actor as its prefab holds it, with only a default skeleton: its first clip's start is
-    /// reported once.
-    /// </summary>
     [Fact]
     public void OrderWithEveryTableLockedStillBringsItsCustomerIn()
     {
@@ -278,6 +274,10 @@ public class TimelineEventTests
         }
     }
 
+    /// <summary>
+    /// An actor as its prefab holds it, with only a default skeleton: its first clip's start is
+    /// reported once.
+    /// </summary>
     [Fact]
     public void ActorReportsAClipStartOnce()
     {
